@@ -32,7 +32,7 @@ namespace BackEnd.Tests
             TestDb.Run(db.Paths.FullPathMaterial,
                 "INSERT INTO ActualMaterialCommon VALUES (1, 'Water', 1, 'Liquid1'), (2, 'Nitrogen', 1, 'Gas'), (3, 'Brine', 2, 'Liquid1')," +
                 " (7, 'Solvent phase', 3, NULL), (8, 'Unused phase', 3, NULL);" +
-                "INSERT INTO Utility VALUES (11, 'Steam', 150.5, 'C');");
+                "INSERT INTO Utility VALUES (11, 'Steam', 150.5, 'C', NULL);");
             TestDb.Run(db.Paths.FullPathStepDatabase, "INSERT INTO CellType VALUES (7, 'Liquid1'), (NULL, 'Gas');");
             return db;
         }
@@ -62,10 +62,10 @@ namespace BackEnd.Tests
         private static TestDb EquipmentDb()
         {
             var db = new TestDb();
-            TestDb.Run(db.Paths.FullPathStepDatabase, "INSERT INTO Step VALUES (1, 10, NULL, NULL), (2, 20, NULL, NULL);");
+            TestDb.Run(db.Paths.FullPathStepDatabase, "INSERT INTO Step (StepID, PlantID) VALUES (1, 10), (2, 20);");
             TestDb.Run(db.Paths.FullPathEquipment,
-                "INSERT INTO EquipmentClass VALUES (1, 'Batch'), (2, 'Continuous'), (3, 'Batch');" +
-                "INSERT INTO CustomEquipmentClass VALUES (50, 'Batch');" +
+                "INSERT INTO EquipmentClass VALUES (1, 'Reactor', 'Batch'), (2, 'Column', 'Continuous'), (3, 'Store', 'Batch');" +
+                "INSERT INTO CustomEquipmentClass VALUES (50, 'Tank', 'Batch');" +
                 "INSERT INTO EquipmentDropDown VALUES (1, 'ReactorList'), (2, 'ReactorList'), (3, 'InventoryLocationList');" +
                 "INSERT INTO CustomEquipmentDropDown VALUES (50, 'TankList');" +
                 "INSERT INTO ActualEquipmentCommon VALUES (100, 'R-1', 1, 10), (101, 'C-1', 2, 10), (102, 'INV', 3, 10), (103, 'T-9', 50, 10), (104, 'R-2', 1, 20);" +

@@ -1,4 +1,3 @@
-using BelneLia.BatchPlus.DataAccessLayer.SqlServer;
 using BelneLia.BatchPlus.Operations.Configuration;
 using BelneLia.BatchPlus.Operations.DynamicListManager;
 using BelneLia.BatchPlus.Types;

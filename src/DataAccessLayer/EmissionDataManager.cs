@@ -5,10 +5,8 @@ using System.Data.OleDb;
 using BelneLia.BatchPlus.Types;
 using BelneLia.BatchPlus.ABPDTableDescriptors;
 using BelneLia.BatchPlus.ABPDTableDescriptors.ProjectDataSetTableAdapters;
-using ABPDTypes;
-using Belnelia.BatchPlus.Operations;
+using BelneLia.BatchPlus.Operations;
 using BelneLia.BatchPlus.Operations.Configuration;
-using BelneLia.BatchPlus.Operations.Configuration.Extensions;
 
 namespace BelneLia.BatchPlus.DataAccessLayer
 {

@@ -2,9 +2,7 @@ using System;
 using System.Data;
 using BelneLia.BatchPlus.Types;
 using BelneLia.BatchPlus.Operations.Configuration;
-using BelneLia.BatchPlus.ConfiguratorTypes;
 using BelneLia.BatchPlus.ABPDTableDescriptors;
-using ConfiguratorCore;
 using BelneLia.BatchPlus.ErrorReporter;
 
 namespace BelneLia.BatchPlus.DataAccessLayer
@@ -14,16 +12,6 @@ namespace BelneLia.BatchPlus.DataAccessLayer
     /// </summary>
     public partial class OperationsDataManager : DatabaseResponder
     {
-        ///<summary>
-        ///Request the data set (container class for tables)
-        ///To implement tracking classes, need another method to request
-        ///the change tracking dataset
-        ///</summary>
-        private StepDataSet ds;
-
-        // For fbRTM-Steps created before 2.0, there is no input uom set.
-        private int nStepInputUOMSet;
-
         /// <summary>
         /// A helper function return the Name whose data type is Grid, and datavalue is not null.
         /// Input parameters:

@@ -7,9 +7,7 @@ using System.Windows.Forms;
 
 using BelneLia.BatchPlus.Types;
 using BelneLia.BatchPlus.ABPDTableDescriptors;
-using BelneLia.BatchPlus.ABPDTypes;
 using BelneLia.BatchPlus.Operations.Configuration;
-using BelneLia.BatchPlus.Project;
 using BelneLia.BatchPlus.ABPDTableDescriptors.ProjectDataSetTableAdapters;
 using BelneLia.BatchPlus.ABPDTableDescriptors.StepDataSetTableAdapters;
 
@@ -21,19 +19,6 @@ namespace BelneLia.BatchPlus.DataAccessLayer
     /// </summary>
     public partial class OperationsDataManager : DatabaseResponder
     {
-        private ProjectDataSet pds;
-        private StepDataSet ds;
-        bool bRangeDataExists = false;
-        private TransformationManager transformationManager;
-        private bool bEmissionPageAdded = false;
-        private bool bEmissionOperationGlobalExists = false;
-        SortedDictionary<long, EmissionObject> sdEmissionGroupPageIndex = null;
-        List<long> lstMACTModels = null;
-        List<long> lstGammaHenryRelated = null;
-
-        int nStepInputUOMSet;
-        String strFilter;
-
         #region Public Methods
         /// <summary>
         /// Entry point for OperationsDataManager. Constructs the actual dop datavalues for the datanemts.

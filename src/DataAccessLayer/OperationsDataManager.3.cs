@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Data;
 
 using BelneLia.BatchPlus.Types;
-using BelneLia.BatchPlus;
 using System.Windows.Forms;
 using BelneLia.BatchPlus.Operations.Configuration;
 using System.Linq;
@@ -13,40 +12,8 @@ using BelneLia.BatchPlus.ABPDTableDescriptors;
 
 namespace BelneLia.BatchPlus.DataAccessLayer
 {
-    public partial class OperationsDataManager : BelneLia.BatchPlus.Types.DatabaseResponder
+    public partial class OperationsDataManager : DatabaseResponder
     {
-        #region Member Variables
-        /// <summary>
-        /// Per-step load state. The flags and lists below are filled while one step's rows are
-        /// read. Nothing here resets them, so a second load through the same instance sees the
-        /// first load's values.
-        /// </summary>
-        StepDataSet ds;
-        bool bRangeDataExists = false;
-        bool bEmissionPageAdded = false;
-        bool bEmissionOperationGlobalExists = false;
-        /// <summary>
-        /// Maps an emission control group ID to the page it was given. LoadEmissionValue reads it
-        /// by dr.GroupID, so every emission group row needs an entry before its values load.
-        /// </summary>
-        SortedDictionary<long, EmissionObject> sdEmissionGroupPageIndex;
-        List<long> lstMACTModels;
-        List<long> lstGammaHenryRelated;
-        int nStepInputUOMSet;
-        /// <summary>
-        /// Largest SubGroupIndex seen on a "Solid" blend row, raised by IsSkipLoad. It starts at 0
-        /// and only ever grows.
-        /// </summary>
-        int iSGIndexLiquidGrid=0;
-        /// <summary>
-        /// Shared filter text. CreateRowIndexFromSubGroupIndex overwrites it on each call.
-        /// LoadDataElementValue declares a local of the same name, which hides this field.
-        /// </summary>
-        string strFilter = "";
-        TransformationManager transformationManager = new TransformationManager();
-
-        #endregion Member Variables
-
         #region Private Functions
 
         #region Key Manual Transform
@@ -68,14 +35,14 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                                            0, (long)ABPDGroupTypeValues.AdvancedBlend,
                                            (long)ABPDDataElementTypeValues.AdvBldComponentComposition).EncodedKeySegmentType)
             {
-                k.DataElementTypeID = (long)ABPDDataElementTypeValues.AdvBldComponentCompositionPercent;
+                k.DataElementTypeID = (int)ABPDDataElementTypeValues.AdvBldComponentCompositionPercent;
             }
             if (k.EncodedKeySegmentType == new BelneLia.BatchPlus.Types.Key(BelneLia.BatchPlus.Types.TypeValues.UnitLongType,
                                                                        85,
                                                                        0, (long)ABPDGroupTypeValues.MediumDestructionOutput,
                                                                        (long)ABPDDataElementTypeValues.MediumDestructionOutAmount).EncodedKeySegmentType)
             {
-                k.DataElementTypeID = (long)ABPDDataElementTypeValues.MediumDestructionOutPercent;
+                k.DataElementTypeID = (int)ABPDDataElementTypeValues.MediumDestructionOutPercent;
             }
         }
         #endregion
@@ -273,11 +240,11 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                 // For container and weigh operations, stored total discard fields go to the loaded
                 // and gross elements on screen.
                 if (DOPDELocationKey.DataElementTypeID == (long)ABPDDataElementTypeValues.DiscardUnitsTotal)
-                    DOPDELocationKey.DataElementTypeID = (long)ABPDDataElementTypeValues.DiscardUnitsLoaded;
+                    DOPDELocationKey.DataElementTypeID = (int)ABPDDataElementTypeValues.DiscardUnitsLoaded;
 
                 if (DOPDELocationKey.DataElementTypeID == (long)ABPDDataElementTypeValues.DiscardGrossTotal)
                 {
-                    DOPDELocationKey.DataElementTypeID = (long)ABPDDataElementTypeValues.DiscardGross;
+                    DOPDELocationKey.DataElementTypeID = (int)ABPDDataElementTypeValues.DiscardGross;
                     // An early return is harmless here, because the remaining branch is an else
                     // and cannot apply.
                     return;
@@ -286,7 +253,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
             else if (dr.GroupTypeID == (long)ABPDGroupTypeValues.EmissionControl && dr.FieldTypeID == (long)ABPDDataElementTypeValues.MixerVentDestUnits &&
                        !dr.IsDoubleValueNull() && (belongToEmissionModel(dr) == 24))
             {
-                DOPDELocationKey.DataElementTypeID = (long)ABPDDataElementTypeValues.MixerVentDestination;
+                DOPDELocationKey.DataElementTypeID = (int)ABPDDataElementTypeValues.MixerVentDestination;
             }
         }
         #endregion
@@ -757,7 +724,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                     {
                         switch (drColletEquip.FieldTypeID)
                         {
-                            case (long)ABPDDataElementTypeValues.EmissionObjID:
+                            case (int)ABPDDataElementTypeValues.EmissionObjID:
                                 eo.EquipmentID = drColletEquip.LongValue;
                                 eo.nPageIndex = kvp.Key;
                                 // Each equipment adds one page, plus one row for the equipment ID
@@ -766,7 +733,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                                 deEquipID.Add();
                                 deEquipID.RowIndex = kvp.Key;
                                 break;
-                            case (long)ABPDDataElementTypeValues.EmissionModelID:
+                            case (int)ABPDDataElementTypeValues.EmissionModelID:
                                 eo.ModelTypeID = drColletEquip.LongValue;
                                 deEmissionModelID.Add();
                                 deEmissionModelID.RowIndex = kvp.Key;

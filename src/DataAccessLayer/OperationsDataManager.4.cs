@@ -1,9 +1,7 @@
 using System;
 using System.Data;
 using BelneLia.BatchPlus.ABPDTableDescriptors;
-using BelneLia.BatchPlus.Configuration;
 using BelneLia.BatchPlus.ErrorReporter;
-using BelneLia.BatchPlus.Interface.Unmanaged;
 using BelneLia.BatchPlus.Operations.Configuration;
 using BelneLia.BatchPlus.Types;
 
@@ -11,11 +9,6 @@ namespace BelneLia.BatchPlus.DataAccessLayer
 {
 	public partial class OperationsDataManager : DatabaseResponder
 	{
-		private StepDataSet ds;
-		private int nStepInputUOMSet;
-		private string strFilter;
-		private TransformationManager transformationManager;
-
 		/// <summary>
 		/// The first two key segment types are special-cased. All other rows are handled only for
 		/// operation type 74.

@@ -6,20 +6,14 @@ namespace BelneLia.BatchPlus.DataAccessLayer
    using System.Collections.Generic;
    using System.ComponentModel;
 
-   using Belnelia.Configurator;
-   using ConfigDataTypes = BelneLia.BatchPlus.ABPDTypes.ConfigDataTypes;
    using ErrorReporter = BelneLia.BatchPlus.ErrorReporter.ErrorReporter;
    using ErrorLevel = BelneLia.BatchPlus.ErrorReporter.ErrorLevel;
-   using ABPDTables = BelneLia.BatchPlus.ABPDTableDescriptors.ABPDTables;
    using ABPDTypes = BelneLia.BatchPlus.Types;
+   using DatabaseResponder = BelneLia.BatchPlus.Types.DatabaseResponder;
    using Configuration = BelneLia.BatchPlus.Operations.Configuration;
-   using FindAndReplaceNameSpace = BelneLia.BatchPlus.Types.FindAndReplace;
-   using LibraryType = BelneLia.BatchPlus.Types.LibraryType;
-   using Operations = BelneLia.BatchPlus.Operations;
    using StepDataSet = BelneLia.BatchPlus.ABPDTableDescriptors.StepDataSet;
-   using StepDataSetTableAdapters = BelneLia.BatchPlus.ABPDTableDescriptors.StepDataSetTableAdapters;
 
-   public partial class OperationsDataManager : ABPDTypes.DatabaseResponder
+   public partial class OperationsDataManager : DatabaseResponder
    {
       /// <summary>
       /// Replaces all stored data for one operation in the step database: deletes its groups,
@@ -603,7 +597,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                                           }
                                           else
                                           {
-                                             ProcessDataElementValue( q, fieldRow, dop, ds, tManager );
+                                             ProcessDataElementValue( q, fieldRow, dop, ds, tManager, null );
                                           }
                                        }
                                     }
@@ -635,7 +629,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                                           fieldRow = ds.TblFieldData.NewTblFieldDataRow();
                                           fieldRow.GroupID = groupRow.GroupID;
 
-                                          ProcessDataElementValue( q, fieldRow, dop, ds, tManager );
+                                          ProcessDataElementValue( q, fieldRow, dop, ds, tManager, null );
                                        }
                                     }
                                  }
@@ -698,7 +692,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                                              // as 1.
                                              fieldRow.SubGroupIndex = i + 1;
 
-                                             ProcessDataElementValue( row, fieldRow, dop, ds, tManager );
+                                             ProcessDataElementValue( row, fieldRow, dop, ds, tManager, null );
                                           }
                                        }
                                     }
@@ -768,7 +762,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                                           }
                                        }
 
-                                       ProcessDataElementValue( q, fieldRow, dop, ds, tManager );
+                                       ProcessDataElementValue( q, fieldRow, dop, ds, tManager, null );
                                     }
                                  }
                               }
@@ -1107,7 +1101,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                                                    fieldRow.GroupID = groupRow.GroupID;
                                                    fieldRow.SubGroupIndex = i + 1;
 
-                                                   ProcessDataElementValue( row1, fieldRow, dop, ds, tManager );
+                                                   ProcessDataElementValue( row1, fieldRow, dop, ds, tManager, null );
                                                 }
 
                                              }
@@ -1218,7 +1212,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                                              // passed for it.
                                              if ( row.DataElementID == 100240 ) // Number
                                              {
-                                                ProcessDataElementValue( row, fieldRow, dop, ds, tManager );
+                                                ProcessDataElementValue( row, fieldRow, dop, ds, tManager, null );
                                              }
                                              else
                                              {

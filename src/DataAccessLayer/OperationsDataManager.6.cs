@@ -1,8 +1,6 @@
 #region Using directives
 
 using BelneLia.BatchPlus.ABPDTableDescriptors;
-using BelneLia.BatchPlus.ABPDTypes;
-using BelneLia.BatchPlus.Project;
 using BelneLia.BatchPlus.Types;
 using BelneLia.BatchPlus.Utility;
 using System;
@@ -21,12 +19,6 @@ namespace BelneLia.BatchPlus.DataAccessLayer
     public partial class OperationsDataManager : DatabaseResponder
     {
         #region Methods (1)
-
-        /// <summary>
-        /// Step dataset that SaveOperatingInstructionCheckBox writes into; the other methods take
-        /// the target dataset as a parameter instead.
-        /// </summary>
-        private StepDataSet ds;
 
         /// <summary>
         /// this function checks to see if the operating instruction checkbox is checked or unchecked.

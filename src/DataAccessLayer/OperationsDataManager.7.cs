@@ -5,19 +5,10 @@ using System.Collections.Generic;
 using System.Data;
 using System.Windows.Forms;
 
-using BelneLia.Configurator;
-
 using BelneLia.BatchPlus.ABPDTableDescriptors.ProjectDataSetTableAdapters;
 using BelneLia.BatchPlus.ABPDTableDescriptors.StepDataSetTableAdapters;
-using Field = BelneLia.BatchPlus.ABPDTableDescriptors.StepDataSetTableAdapters.TblFieldDataTableAdapter;
-using Group = BelneLia.BatchPlus.ABPDTableDescriptors.StepDataSetTableAdapters.TblGroupDataTableAdapter;
-using Oper = BelneLia.BatchPlus.ABPDTableDescriptors.StepDataSetTableAdapters.OperationTableAdapter;
-using Range = BelneLia.BatchPlus.ABPDTableDescriptors.StepDataSetTableAdapters.TblRangeDataTableAdapter;
-using Step = BelneLia.BatchPlus.ABPDTableDescriptors.StepDataSetTableAdapters.StepTableAdapter;
 using TblFieldDataRow = BelneLia.BatchPlus.ABPDTableDescriptors.StepDataSet.TblFieldDataRow;
 using TblGroupDataRow = BelneLia.BatchPlus.ABPDTableDescriptors.StepDataSet.TblGroupDataRow;
-using TblFieldDataDataTable = BelneLia.BatchPlus.ABPDTableDescriptors.StepDataSet.TblFieldDataDataTable;
-using TblGroupDataDataTable = BelneLia.BatchPlus.ABPDTableDescriptors.StepDataSet.TblGroupDataDataTable;
 using BelneLia.BatchPlus.ABPDTableDescriptors;
 using BelneLia.BatchPlus.Types;
 using BelneLia.BatchPlus.Utility;
@@ -32,54 +23,6 @@ namespace BelneLia.BatchPlus.DataAccessLayer
   /// </summary>
   public partial class OperationsDataManager : DatabaseResponder
     {
-    #region Member Data
-
-    /// <summary>
-    /// The singleton instance of the OperationDataManager object.
-    /// </summary>
-    private static OperationsDataManager odmSingleton;
-
-    /// <summary>
-    /// The data set which stores the TableAdapted views.
-    /// </summary>
-    private StepDataSet ds;
-    private TblDefaultValuesTableAdapter defaultValuesAdapter = new TblDefaultValuesTableAdapter();
-    private TblUOMSetDetailTableAdapter uomAdapter = new TblUOMSetDetailTableAdapter();
-
-    private Field fieldTableAdapter = new Field();
-    private TblFieldDataDataTable fieldDataTable = new TblFieldDataDataTable();
-
-    private Group groupTableAdapter = new Group();
-    private TblGroupDataDataTable groupDataTable = new TblGroupDataDataTable();
-
-    private Oper operationTableAdapter = new Oper();
-
-    private Step stepTableAdapter = new Step();
-
-    private Range rangeTableAdapter = new Range();
-    private OperationConditionalLogicParameterTableAdapter conditionalLogicTblAdapter =
-      new OperationConditionalLogicParameterTableAdapter();
-
-    private OperationGroupFieldDataTableAdapter daByOperationID = new OperationGroupFieldDataTableAdapter();
-
-    private int nPreviouslySaved;
-
-    private int nStepInputUOMSet;
-
-    private string strFilter;
-
-    private DataRow[] drSelect;
-
-    private TransformationManager transformationManager;
-
-    //the default phase
-    private string strPhase = "Solid";
-
-    // Required for assigning correct SequenceNumber to allow multiple emissions to be grouped correctly
-    private Dictionary<long, int> sequnceNumberDictionary;
-
-    #endregion Member Data
-
     #region Private Member Functions
 
     #region SaveAdvanceEmissionModelData

@@ -11,8 +11,6 @@ namespace BelneLia.BatchPlus.DataAccessLayer
 {
     public partial class OperationsDataManager : DatabaseResponder
     {
-        private StepDataSet ds;
-
         /// <summary>
         /// Sets a data element to a default value parsed from its text. The three flags mark it as
         /// a default, so the save paths below skip it because they write only user or loaded

@@ -2,30 +2,20 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using BelneLia.BatchPlus.Types;
-using BelneLia.BatchPlus.Operations;
 using BelneLia.BatchPlus.Operations.Configuration;
 using BelneLia.BatchPlus.DataAccessLayer;
 using BelneLia.BatchPlus.ABPDTableDescriptors;
 using BelneLia.BatchPlus.ABPDTableDescriptors.ProjectDataSetTableAdapters;
-using BelneLia.BatchPlus.ADB;
 using BelneLia.BatchPlus.ErrorReporter;
 using BelneLia.BatchPlus.Utility;
 using BelneLia.BatchPlus.ABPDTableDescriptors.StepDataSetTableAdapters;
 using System.Data;
 using stepDataSet = BelneLia.BatchPlus.ABPDTableDescriptors.StepDataSet;
-using BelneLia.BatchPlus.SCE;
 
 namespace BelneLia.BatchPlus.DataAccessLayer
 {
     public partial class OperationsDataManager : DatabaseResponder
     {
-        #region Local variables
-        /// <summary>
-        /// local dataset object for procedure data
-        /// </summary>
-        private ProjectDataSet pds;
-        private StepDataSet ds;
-        #endregion
         #region SaveData Methods
 
         private bool SaveEquipmentService(Key kg, List<DataElement> lstde, DataOperation dop, TransformationManager tm, ref stepDataSet.TblGroupDataRow rGroupData, ref stepDataSet.TblFieldDataRow rFieldData)

@@ -1,5 +1,4 @@
-using Belnelia.BatchPlus.Operations;
-using ConfigurationTypes.DataAccessLayer;
+using BelneLia.BatchPlus.Operations;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -1,8 +1,8 @@
 -- Equipment database: the plant's actual equipment, its classes and properties.
 CREATE TABLE SavedQueries (Name TEXT PRIMARY KEY, SqlText TEXT);
 
-CREATE TABLE EquipmentClass (EquipmentClassID INT PRIMARY KEY, EquipmentType TEXT);
-CREATE TABLE CustomEquipmentClass (EquipmentClassID INT PRIMARY KEY, EquipmentType TEXT);
+CREATE TABLE EquipmentClass (EquipmentClassID INT PRIMARY KEY, EquipmentClassName TEXT, EquipmentType TEXT);
+CREATE TABLE CustomEquipmentClass (EquipmentClassID INT PRIMARY KEY, EquipmentClassName TEXT, EquipmentType TEXT);
 CREATE TABLE EquipmentDropDown (EquipClassID INT, DropDownCategory TEXT);
 CREATE TABLE CustomEquipmentDropDown (EquipClassID INT, DropDownCategory TEXT);
 CREATE TABLE ActualEquipmentCommon (ActualEquipmentID INT PRIMARY KEY, BPTag TEXT NOT NULL, EquipmentClassID INT, PlantID INT);

@@ -10,7 +10,7 @@ namespace BelneLia.BatchPlus.Operations.Configuration
     {
         public static string CreateSelectSQL(string tableName, string[] columnNames)
         {
-            return "SELECT " + string.Join(", ", columnNames) + " FROM [" + tableName + "]";
+            return "SELECT " + string.Join(", ", columnNames) + " FROM " + tableName;
         }
 
         /// <summary>Sets value from the column unless the column holds DBNull.</summary>

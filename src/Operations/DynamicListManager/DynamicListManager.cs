@@ -5,7 +5,6 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using BelneLia.BatchPlus.Types;
-using BelneLia.BatchPlus.AttributeTypes;
 using BelneLia.BatchPlus.DataAccessLayer;
 using BelneLia.BatchPlus.Operations.Configuration;
 using BelneLia.BatchPlus.Utility;
