@@ -20,6 +20,8 @@ namespace BackEnd.Tests
             Paths.FullPathStepDatabase = Create("Step");
             Paths.FullPathMaterial = Create("Material");
             Paths.FullPathEquipment = Create("Equipment");
+            Paths.FullPathLanguageDatabase = Create("Language");
+            Paths.FullPathOperationInstructions = Create("OperatingInstructions");
         }
 
         private string Create(string name)

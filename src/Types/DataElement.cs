@@ -67,11 +67,11 @@ namespace BelneLia.BatchPlus.Types
         #region Identity
 
         /// <summary>
-        /// A copy of the element's key, so a caller that changes it does not move the element.
+        /// The element's own key: a caller that changes it changes the element's address.
         /// </summary>
         public Key Key
         {
-            get { return new Key(key); }
+            get { return key; }
         }
 
         /// <summary>

@@ -1,0 +1,1 @@
+-- Language database: labels, help text and recipe text of the operations.

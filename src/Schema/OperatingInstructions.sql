@@ -1,0 +1,1 @@
+-- Operating-instructions database: templates and their standard statements.
