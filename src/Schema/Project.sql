@@ -13,3 +13,8 @@ CREATE TABLE [PREFER-OperationDefaults] (OPDefaultID DOUBLE PRIMARY KEY, Current
 CREATE TABLE [PREFER-VaporEmissionModels] (OperationTypeID INT, EquipmentFieldTypeID INT, AirEmissionModelID INT);
 CREATE TABLE [PREFER-PhysicalPropertyModels] (PhysicalProperty TEXT, ModelName TEXT);
 CREATE TABLE [PREFER-DefaultECP] (EquipmentID INT, EmissionControlPathID INT);
+
+-- Emission control paths of each plant, and the air emission models of each operation type
+-- (drop-down lists, src/DataAccessLayer/PackagingMaterialList.cs).
+CREATE TABLE TblEmissionControlPath (EmissionControlPathID INT PRIMARY KEY, EmissionControlPathName TEXT, PlantID INT);
+CREATE TABLE AirEmissionCorrespondenceLibrary (OperationTypeID INT, AirEmissionModelID INT, AirEmissionModelName TEXT);

@@ -178,7 +178,7 @@ namespace BelneLia.BatchPlus.Operations.DynamicListManager
             else if (sListName.StartsWith("InternalID:StartAfterConstraintsOperationID"))
                 return GetStartAfterConstraintsData(dop.OperationsInstanceID);
             else if (sListName.StartsWith("InternalID:StandardStatements"))
-                return GetStandardStatements(dop.OperationsInstanceID);
+                return GetStandardStatements(dop.OperationID);
             //InternalID:
             else
                 return GetInternalList(sListName);
@@ -204,9 +204,10 @@ namespace BelneLia.BatchPlus.Operations.DynamicListManager
             {
                 dt = dsDynamicLists.Tables[sName];
             }
-            // Clear keeps the columns, so a reused table refills in place. The display-name cache
-            // for this name is not dropped here.
+            // Clear keeps the columns, so a reused table refills in place; its display-name lookup
+            // is dropped so GetValueColumn rebuilds it from the new rows.
             dt.Clear();
+            dyDisplayNameColumnCache.Remove(sName);
             int nWidth = 0;
             string[] slvalues = new string[3];
             int nCount = 0;
@@ -749,9 +750,8 @@ namespace BelneLia.BatchPlus.Operations.DynamicListManager
                             }
                         }
 
-                        // Restores the saved indexes through the operation's "EmissionModel" page
-                        // manager.
-                        dop.GetPageManager("EmissionModel").PopIndexes();
+                        // Restores the indexes saved above on the element's own page manager.
+                        de.PageManager.PopIndexes();
                     }
                     else
                     {
@@ -1124,8 +1124,8 @@ namespace BelneLia.BatchPlus.Operations.DynamicListManager
                         object[] oValues = slvalues;
                         drcol.Add(oValues);
                     }
-                    // The indexer overwrites any old width. ListUpdated drops only the table and
-                    // width, so a rebuild after that call still succeeds.
+                    // The indexer overwrites any old width, so a rebuild after ListUpdated still
+                    // succeeds.
                     dyListWidths[dt.TableName] = nWidth;
                     return dsDynamicLists;
                 }
@@ -1774,11 +1774,11 @@ namespace BelneLia.BatchPlus.Operations.DynamicListManager
                     }
                     foreach (string s in lstChangedDynLists)
                     {
-                        // Order matters: the old table is removed so GetMaterialsList builds a new
-                        // one, and the display cache is dropped after the rebuild. The old width
-                        // is not removed here, so GetMaterialsList keeps it rather than storing a
-                        // new one.
+                        // Order matters: the old table and width are removed so GetMaterialsList
+                        // builds and measures a new one, and the display cache is dropped after
+                        // the rebuild.
                         dsDynamicLists.Tables.Remove(s);
+                        dyListWidths.Remove(s);
                         GetMaterialsList(s);
                         dyDisplayNameColumnCache.Remove(s);
                     }
@@ -1813,6 +1813,7 @@ namespace BelneLia.BatchPlus.Operations.DynamicListManager
                     if (dsDynamicLists.Tables.Contains("InternalList:UtilityTemperature"))
                     {
                         dsDynamicLists.Tables.Remove("InternalList:UtilityTemperature");
+                        dyDisplayNameColumnCache.Remove("InternalList:UtilityTemperature");
                         dyListWidths.Remove("InternalList:UtilityTemperature");
                         // The temperature list is rebuilt but no dialog is told about it.
                         GetUtilityTemperature("InternalList:UtilityTemperature");
@@ -1962,11 +1963,11 @@ namespace BelneLia.BatchPlus.Operations.DynamicListManager
         /// <param name="listName"></param>
         public static void ListUpdated(string listName)
         {
-            // Does nothing before the singleton exists. The display-name lookup for the list is
-            // not removed here.
+            // Does nothing before the singleton exists.
             if (dlmSingleton != null)
             {
                 dlmSingleton.dyListWidths.Remove(listName);
+                dlmSingleton.dyDisplayNameColumnCache.Remove(listName);
                 if (dlmSingleton.dsDynamicLists.Tables.Contains(listName))
                     dlmSingleton.dsDynamicLists.Tables.Remove(listName);
             }
