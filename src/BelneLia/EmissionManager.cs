@@ -98,11 +98,12 @@ namespace BelneLia
                 private Key kMassBalanceClosureAmountUOM;
                 private Key kResidualVaporCompositionComponent;
                 private Key kResidualVaporCompositionFraction;
-                private static List<Key> EmissionKeyList = null;
+                private List<Key> EmissionKeyList = null;
                 private bool bNeedsInitialization = true;
                 /// <summary>
                 /// This is set only through SetDataOpeartion, and it stays null until
-                /// SetDefaultEmissionControlPathAndModelValues has run.
+                /// SetDefaultEmissionControlPathAndModelValues or
+                /// GetDefaultEmissionControlPathDefaults has run.
                 /// </summary>
                 private DataOperation DOP;
 
@@ -125,7 +126,7 @@ namespace BelneLia
                         }
                     }
                     // bNeedsInitialization starts true for every instance, so each constructor
-                    // rebuilds its own keys and replaces the shared static EmissionKeyList.
+                    // builds its own keys and its own EmissionKeyList.
                     if ((EmissionKeyList == null) || (bNeedsInitialization))
                     {
                         bNeedsInitialization = false;
@@ -791,6 +792,7 @@ namespace BelneLia
 
                 public Int64[][] GetDefaultEmissionControlPathDefaults(DataOperation dop, ABPDProjectNamesLocations abpdpnl)
                 {
+                    SetDataOpeartion(dop);
                     Dictionary<long?, string> dictEmLocal = GetEmissionSources();
                     Int64[][] l64hardLocal = null;
 

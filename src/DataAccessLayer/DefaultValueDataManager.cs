@@ -902,8 +902,8 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                 this.uomAdapter.FillByUOMSetID(this.uomTableForDataDialogs, this.dsPrj._PREFER_UnitsOfMeasureSet[0].InputUOMSetID);  
             }
 
-            // The flag is cleared even when nothing was reloaded, so a later SetProjectDatabase
-            // call reloads only if the path differs or the property is set back to true.
+            // Cleared after the reload, so a later SetProjectDatabase call reloads only if the path
+            // differs or the property is set back to true.
             this.needUpdateProjectDBSet = false;
         }
 
@@ -935,9 +935,8 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                 this.uomAdapter.FillByUOMSetID(this.dsPrj.TblUOMSetDetail, inputUOMSetID);
             }
 
-            // Cleared unconditionally for the same reason as the project flag; setting
-            // NeedUpdateStepDBSet to true forces the next SetStepDatabase to refill even for the
-            // same path.
+            // Cleared for the same reason as the project flag; setting NeedUpdateStepDBSet to true
+            // forces the next SetStepDatabase to refill even for the same path.
             this.needUpdateStepDBSet = false;
         }
 
@@ -952,6 +951,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
             // refill.
             if (this.needUpdateProjectDBSet || !this.projectDatabase.Equals(projectDB))
             {
+                this.needUpdateProjectDBSet = true;
                 this.projectDatabase = projectDB;
                 this.strProjectConnectionString = SQLCommandAdapter.GenerateConnectionString(projectDB);
 
@@ -969,6 +969,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
             // table.
             if (this.needUpdateStepDBSet || !this.stepDatabase.Equals(stepDB))
             {
+                this.needUpdateStepDBSet = true;
                 this.stepDatabase = stepDB;
                 this.strStepConnectionString = SQLCommandAdapter.GenerateConnectionString(stepDB);
 

@@ -404,9 +404,12 @@ namespace BelneLia.BatchPlus.DataAccessLayer
 
             foreach (KeyValuePair<UInt64, DefaultValue> kp in internalDefaults)
             {
-                // The same DefaultValue objects are shared with the static table, so preference
-                // updates below also change the built-in entries for every project.
-                defaultValue[kp.Key] = kp.Value;
+                // A copy of each built-in entry, so the preference updates below stay with this
+                // project and are not kept by the static table across reloads.
+                DefaultValue dv = new DefaultValue(kp.Value.Key, kp.Value.DatabaseName, kp.Value.SecondaryDatabaseName);
+                dv.Value = kp.Value.Value;
+                dv.UOM = kp.Value.UOM;
+                defaultValue[kp.Key] = dv;
             }
 
             //Use the prefer database

@@ -116,7 +116,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
 		public string GetDefaultValueForUOMElement(int inputUOMSetID, DataElement de, ABPDProjectNamesLocations abpdnl)
         {
 
-			dataManager.SetProjectDatabase(projectDatabase);
+			dataManager.SetProjectAddStepDatabase(projectDatabase, abpdnl.FullPathStepDatabase);
 			string defValue = dataManager.GetDefaultValueForUOMElement(inputUOMSetID,de,abpdnl);
 			return defValue;
 		}
@@ -130,8 +130,8 @@ namespace BelneLia.BatchPlus.DataAccessLayer
             string defValue = null;
             if (GetSpecialDefaultValue(de, dop, abpdpnl, out defValue))
                 return defValue;
-            else
-                return dataManager.GetDefaultValue(de, dop, abpdpnl);
+            dataManager.SetProjectAddStepDatabase(abpdpnl.FullPathProject, abpdpnl.FullPathStepDatabase);
+            return dataManager.GetDefaultValue(de, dop, abpdpnl);
         }
 
         public List<int> GetDefaultEmissionModelsForEquipment(ABPDProjectNamesLocations abpdpnl, DataOperation dop, Key kEquipment)
@@ -143,7 +143,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
 
         public int GetActivityCoefficientNumber(ABPDProjectNamesLocations abpdpnl)
         {
-            dataManager.SetStepDatabase(abpdpnl.FullPathStepDatabase);
+            dataManager.SetProjectAddStepDatabase(abpdpnl.FullPathProject, abpdpnl.FullPathStepDatabase);
             return dataManager.GetActivityCoefficientNumber();     
         }
 

@@ -45,6 +45,7 @@ namespace BelneLia.BatchPlus.Types
         private readonly List<DataElement> associatedElements = new List<DataElement>();
         private PageManager pageManager;
         private bool isPageController;
+        private bool isControllerColumn;
         private int rowIndex;
         private DataElement associatedUOM;
         private DataElement associatedValue;
@@ -132,7 +133,7 @@ namespace BelneLia.BatchPlus.Types
         /// </summary>
         public bool IsPaged
         {
-            get { return pageManager != null && !isPageController; }
+            get { return pageManager != null && !isPageController && !isControllerColumn; }
         }
 
         /// <summary>
@@ -601,6 +602,16 @@ namespace BelneLia.BatchPlus.Types
             pageManager = manager;
             isPageController = controller;
             InitializeRows();
+        }
+
+        /// <summary>
+        /// Makes the element a column of the page controller's grid: like the controller, it has
+        /// one row per page and reports the controller's page manager.
+        /// </summary>
+        internal void SetControllerGrid(PageManager manager)
+        {
+            pageManager = manager;
+            isControllerColumn = true;
         }
 
         internal void SetUnit(DataElement unitElement)

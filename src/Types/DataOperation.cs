@@ -149,7 +149,7 @@ namespace BelneLia.BatchPlus.Types
             {
                 return de.AssociatedUOM;
             }
-            Key unitKey = de.Key;
+            Key unitKey = new Key(de.Key);
             unitKey.Type = TypeValues.UOM;
             DataElement unit;
             if (unitKey.EncodedKeySegmentType != de.Key.EncodedKeySegmentType
@@ -183,7 +183,8 @@ namespace BelneLia.BatchPlus.Types
 
         /// <summary>
         /// Adds a grid column. With gridElement null it is the lead column of a new grid; otherwise
-        /// it joins gridElement's AssociatedElements and, when gridElement is paged, the same pages.
+        /// it joins gridElement's AssociatedElements and, when gridElement is paged, the same pages;
+        /// a column of a page controller has, like the controller, one row per page.
         /// </summary>
         public DataElement AddColumnElement(Key key, DataElement gridElement)
         {
@@ -193,6 +194,10 @@ namespace BelneLia.BatchPlus.Types
                 if (gridElement.IsPaged)
                 {
                     gridElement.PageManager.AddManagedElement(de);
+                }
+                else if (gridElement.IsPageController)
+                {
+                    de.SetControllerGrid(gridElement.PageManager);
                 }
                 gridElement.AssociatedElements.Add(de);
             }
@@ -249,7 +254,7 @@ namespace BelneLia.BatchPlus.Types
             {
                 throw new ArgumentNullException("valueElement");
             }
-            Key unitKey = valueElement.Key;
+            Key unitKey = new Key(valueElement.Key);
             unitKey.Type = TypeValues.UOM;
             DataElement de = CreateElement(unitKey, valueElement.IsColumn);
             de.AssociatedData = associatedData;

@@ -37,12 +37,24 @@ namespace BelneLia.BatchPlus.Types
         }
 
         /// <summary>
-        /// The page the managed elements refer to.
+        /// The page the managed elements refer to. The page controller and the columns of its grid
+        /// have one row per page, so their current row moves to the page.
         /// </summary>
         public int PageIndex
         {
             get { return pageIndex; }
-            set { pageIndex = value; }
+            set
+            {
+                pageIndex = value;
+                if (managerElement != null)
+                {
+                    managerElement.RowIndex = value;
+                    foreach (DataElement de in managerElement.AssociatedElements)
+                    {
+                        de.RowIndex = value;
+                    }
+                }
+            }
         }
 
         /// <summary>
