@@ -605,6 +605,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
             }
 
             //Load Value if not Default
+            deTarget.RowIndex = nRowIndex;
             LoadDataElementValue(deTarget, dop, dr);
         }
         #endregion
@@ -875,8 +876,10 @@ namespace BelneLia.BatchPlus.DataAccessLayer
             if (dr.OperationTypeID == (long)ABPDOperationTypeValues.MultipleTransfer)
             {
 
-                if (dr.GroupTypeID == ((long)ABPDGroupTypeValues.MultTransferDurInfo) ||
-                    dr.GroupTypeID == ((long)ABPDGroupTypeValues.MultipleTransferAdv))
+                // A row without a group index is a single-valued element (saved with no index); the
+                // general path loads it.
+                if ((dr.GroupTypeID == ((long)ABPDGroupTypeValues.MultTransferDurInfo) ||
+                    dr.GroupTypeID == ((long)ABPDGroupTypeValues.MultipleTransferAdv)) && !dr.IsGroupIndexNull())
                 {
                     rowIndex = dr.GroupIndex - (int)ABPDGroupIndexValues.MultipleTransferDurInfo;
                     // Ipdent says MultipleTransferAdv group is only for groupIndex 300026

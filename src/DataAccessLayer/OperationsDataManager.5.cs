@@ -42,9 +42,10 @@ namespace BelneLia.BatchPlus.DataAccessLayer
          tmpreturnvalue = true;
          SetStepDataBase( abpdpnl.FullPathStepDatabase );
 
-         // New field, group and range rows take IDs counting up from 1. The group IDs given to new
-         // rows are copied into field rows before anything is written, so those children are tied
-         // to their group through these local IDs.
+         // The seed is already 1, so the counters stay where Fill left them: new field, group and
+         // range rows take IDs above the highest stored ID. The group IDs given to new rows are
+         // copied into field rows before anything is written, and are written as they are, so
+         // those children are tied to their group through these IDs.
          ds.TblFieldData.FieldIDColumn.AutoIncrementSeed = 1;
          ds.TblGroupData.GroupIDColumn.AutoIncrementSeed = 1;
          ds.TblRangeData.RangeIDColumn.AutoIncrementSeed = 1;
@@ -872,8 +873,10 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                                        // Layer compositions are put in the order of the layer
                                        // names in the 200096/100788 column. A layer name with no
                                        // computed composition gets an empty LayerData entry, so
-                                       // the positions still line up with the column rows.
-                                       List<ABPDTypes.LayerData> tutkal = TransformComponentWiseCompositionToLayerComposition( tDatEs );
+                                       // the positions still line up with the column rows. With no
+                                       // composition at all the transform gives null: every layer
+                                       // name then gets an empty entry.
+                                       List<ABPDTypes.LayerData> tutkal = TransformComponentWiseCompositionToLayerComposition( tDatEs ) ?? new List<ABPDTypes.LayerData>();
                                        ABPDTypes.DataElement de = dop.DataElements[new ABPDTypes.Key( 3, dop.OperationID, 0, 200096, 100788 ).EncodedKeySegmentType];
                                        List<string> deValues = new List<string>();
 

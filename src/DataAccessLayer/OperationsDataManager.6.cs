@@ -215,8 +215,15 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                 foreach (DataElement deSource in lstDESource)
                 {
                     // RowIndex is moved on every element before the checks, so IsProcessed and the
-                    // value flags are read for row i.
+                    // value flags are read for row i. A paged element is read on page i, because a
+                    // page controller has one row per page (loaded back as page SequenceNumber -
+                    // nSequence).
                     deSource.RowIndex = i;
+                    if (deSource.IsPaged)
+                    {
+                        deSource.PageManager.PageIndex = i;
+                        deSource.RowIndex = 0;
+                    }
                     if (!deSource.IsProcessed)
                     {
                         if (deSource.IsUserValue || deSource.IsLoadedValue)

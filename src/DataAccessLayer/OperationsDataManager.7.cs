@@ -226,12 +226,13 @@ namespace BelneLia.BatchPlus.DataAccessLayer
               if (deMain.DataGroup.GroupIndex != 0)
                 rGroupSource.GroupIndex = deMain.DataGroup.GroupIndex;
 
-              // The sequence number is taken from associated element 100314. If it is absent, the
-              // row keeps its default SequenceNumber. A null value from GetValueLong also compares
-              // unequal to -1, and then .Value throws.
+              // The sequence number is taken from associated element 100314 on the same row. If it
+              // is absent, the row keeps its default SequenceNumber. A null value from GetValueLong
+              // also compares unequal to -1, and then .Value throws.
               long? sequenceNumber = new long?(-1);
               foreach (DataElement de in deMain.AssociatedElements) {
                 if (de.DataElementID == 100314) {
+                  de.RowIndex = nIdx;
                   sequenceNumber = de.GetValueLong();
                   break;
                   }
@@ -794,8 +795,11 @@ namespace BelneLia.BatchPlus.DataAccessLayer
         strFilter = strFilter + "AND SubgroupIndex=" + k.SubgroupIndex;
 
       drSelect = ds.OperationGroupFieldData.Select(strFilter);
-      // Throws when no row matches, or when LongValue is DBNull. Only the first match is used.
-      return (Int32)drSelect[0]["LongValue"];
+      // Null when no row matches (the transformation reads that as "missing"); throws when
+      // LongValue is DBNull. Only the first match is used.
+      if (drSelect.Length > 0)
+        return (Int32)drSelect[0]["LongValue"];
+      return null;
       }
     #endregion GetSelectionFieldValueInteger
     #region GetSelectionFieldValueString

@@ -34,7 +34,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
             {
                 deSource.Value = strDefaultValue;
             }
-            else if (deSource.Type == TypeValues.DateTime)
+            else if (deSource.Type == TypeValues.DateTime || deSource.Type == TypeValues.UOM)
             {
                 deSource.Value = strDefaultValue;
             }

@@ -859,9 +859,9 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                         {
                             if (deTgt.DataElementID == 100999)
                             {
-                                // For element 100999 the key is its own, with DataElementTypeID
-                                // changed to 100051. The element's Key object is changed directly.
-                                kTarget = deTgt.Key;
+                                // For element 100999 the database key is a copy of its own key,
+                                // with DataElementTypeID changed to 100051.
+                                kTarget = new Key(deTgt.Key.EncodedKeySegmentType);
                                 kTarget.DataElementTypeID = 100051;
                                 if (rGroupData == null)
                                 {
@@ -910,7 +910,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                         {
                             if (deTgt.DataElementID == 100999)
                             {
-                                kTarget = deTgt.Key;
+                                kTarget = new Key(deTgt.Key.EncodedKeySegmentType);
                                 kTarget.DataElementTypeID = 100051;
                                 if (rGroupData == null)
                                 {

@@ -49,6 +49,7 @@ namespace BelneLia.BatchPlus.Types
         private int rowIndex;
         private DataElement associatedUOM;
         private DataElement associatedValue;
+        private DataElement gridElement;
         private string associatedData;
         private DataElement predicate;
         private string predicateValue;
@@ -190,8 +191,9 @@ namespace BelneLia.BatchPlus.Types
 
         /// <summary>
         /// Appends one empty row on the current page. Associated elements (the other columns of a
-        /// grid, the unit element) that have fewer rows are filled up to the new count. RowIndex is
-        /// not moved.
+        /// grid, the unit element) that have fewer rows are filled up to the new count; on a column
+        /// of a grid whose lead is a column, so are the lead column and its other columns. RowIndex
+        /// is not moved.
         /// </summary>
         public void Add()
         {
@@ -205,6 +207,14 @@ namespace BelneLia.BatchPlus.Types
             if (associatedUOM != null)
             {
                 associatedUOM.FillRows(count);
+            }
+            if (gridElement != null && gridElement.isColumn && gridElement.Count < count)
+            {
+                gridElement.FillRows(count);
+                foreach (DataElement de in gridElement.associatedElements)
+                {
+                    de.FillRows(count);
+                }
             }
         }
 
@@ -618,6 +628,14 @@ namespace BelneLia.BatchPlus.Types
         {
             associatedUOM = unitElement;
             unitElement.associatedValue = this;
+        }
+
+        /// <summary>
+        /// Makes the element a column of the grid whose lead column is gridElement.
+        /// </summary>
+        internal void SetGridElement(DataElement grid)
+        {
+            gridElement = grid;
         }
 
         internal void SetAssociatedValue(DataElement valueElement)

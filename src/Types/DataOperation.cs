@@ -200,6 +200,7 @@ namespace BelneLia.BatchPlus.Types
                     de.SetControllerGrid(gridElement.PageManager);
                 }
                 gridElement.AssociatedElements.Add(de);
+                de.SetGridElement(gridElement);
             }
             Register(de);
             return de;
@@ -268,6 +269,7 @@ namespace BelneLia.BatchPlus.Types
                 if (grid.AssociatedElements.Contains(valueElement))
                 {
                     grid.AssociatedElements.Add(de);
+                    de.SetGridElement(grid);
                     break;
                 }
             }
