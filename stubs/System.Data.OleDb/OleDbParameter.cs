@@ -45,20 +45,6 @@ namespace System.Data.OleDb
             SourceColumn = srcColumn;
         }
 
-        /// <summary>The full form that the DataSet designer writes into table adapters.</summary>
-        public OleDbParameter(string parameterName, OleDbType dbType, int size, ParameterDirection direction,
-            byte precision, byte scale, string sourceColumn, DataRowVersion sourceVersion,
-            bool sourceColumnNullMapping, object value)
-            : this(parameterName, dbType, size, sourceColumn)
-        {
-            Direction = direction;
-            Precision = precision;
-            Scale = scale;
-            SourceVersion = sourceVersion;
-            SourceColumnNullMapping = sourceColumnNullMapping;
-            Value = value;
-        }
-
         public OleDbType OleDbType { get; set; }
 
         public override DbType DbType { get; set; }

@@ -45,21 +45,6 @@ namespace System.Data.OleDb
             return value;
         }
 
-        public OleDbParameter Add(string parameterName, OleDbType oleDbType)
-        {
-            return Add(new OleDbParameter(parameterName, oleDbType));
-        }
-
-        public OleDbParameter Add(string parameterName, OleDbType oleDbType, int size)
-        {
-            return Add(new OleDbParameter(parameterName, oleDbType, size));
-        }
-
-        public OleDbParameter Add(string parameterName, OleDbType oleDbType, int size, string sourceColumn)
-        {
-            return Add(new OleDbParameter(parameterName, oleDbType, size, sourceColumn));
-        }
-
         public OleDbParameter AddWithValue(string parameterName, object value)
         {
             return Add(new OleDbParameter(parameterName, value));
