@@ -79,9 +79,19 @@ namespace BackEnd.Tests
 
             OperationsDataManager.GetOperationsDataManagerSingleton().LoadDataValues(op.Dop, db.Paths);
 
+            Assert.True(op.Temp.IsLoadedValue && op.TempUnit.IsLoadedValue && !op.Temp.IsDefaultValue);
+            AssertValues(op);
+            op.Pages.PageManager.PageIndex = 1;
+            Assert.True(op.PageAmount.IsLoadedValue);
+            op.Comment.RowIndex = 0;
+            Assert.Null(op.Comment.Value);
+        }
+
+        /// <summary>The values the tests store for the test operation, as they come back.</summary>
+        internal static void AssertValues(Charge op)
+        {
             Assert.Equal(2.5, op.Temp.GetValueDouble());
             Assert.Equal("g", op.TempUnit.Value);
-            Assert.True(op.Temp.IsLoadedValue && op.TempUnit.IsLoadedValue && !op.Temp.IsDefaultValue);
             Assert.Equal("Water", op.Name.Value);
             Assert.Equal(42, op.Count.GetValueLong());
             Assert.Equal(3, op.Amount.Count);
@@ -100,7 +110,6 @@ namespace BackEnd.Tests
                 Assert.Equal(p + 1, op.Pages.GetValueLong());
                 Assert.Equal(10.0 * (p + 1), op.PageAmount.GetValueDouble());
                 Assert.Equal("t", op.PageAmountUnit.Value);
-                Assert.True(op.PageAmount.IsLoadedValue);
             }
             BPRange range = op.Temp.Ranges[5];
             Assert.Equal(1, range.LowValue);
@@ -108,8 +117,6 @@ namespace BackEnd.Tests
             Assert.Equal("g", range.HighUOM);
             op.Comment.RowIndex = 1;
             Assert.Equal("mix slowly", op.Comment.Value);
-            op.Comment.RowIndex = 0;
-            Assert.Null(op.Comment.Value);
             AssertTiming(op);
         }
 
@@ -173,6 +180,7 @@ namespace BackEnd.Tests
             Assert.Null(odm.GetSelectionFieldValueInteger(3, new Key(2, 22, 0, 200004, 100199)));
             Assert.False(odm.DoesFieldExist(3, new Key(1, 22, 0, 200004, 100199)));
         }
+
         [Fact]
         public void EmissionControlPathRowsLandOnTheirGridRows()
         {
@@ -217,6 +225,7 @@ namespace BackEnd.Tests
             Assert.Equal(new[] { 2.0, 1.0 }, layers[0].MaterialAmounts);
             Assert.Null(odm.TransformLayerCompositionToComponentWiseComposition(new List<LayerData>()));
         }
+
         [Fact]
         public void MultipleTransferGroupsLoadAsGridRowsBesideSingleValues()
         {
@@ -318,6 +327,7 @@ namespace BackEnd.Tests
 
             op.AssertLayers();
         }
+
         [Fact]
         public void EmissionGroupsLoadAsOnePagePerEquipment()
         {

@@ -78,33 +78,7 @@ namespace BackEnd.Tests
             var op = new LoadTests.Charge(db);
             odm.LoadDataValues(op.Dop, db.Paths);
 
-            Assert.Equal(2.5, op.Temp.GetValueDouble());
-            Assert.Equal("g", op.TempUnit.Value);
-            Assert.Equal("Water", op.Name.Value);
-            Assert.Equal(42, op.Count.GetValueLong());
-            Assert.Equal(3, op.Amount.Count);
-            for (int i = 0; i < 3; i++)
-            {
-                op.Amount.RowIndex = i;
-                op.AmountUnit.RowIndex = i;
-                Assert.Equal(1.5 + i, op.Amount.GetValueDouble());
-                Assert.Equal("lb", op.AmountUnit.Value);
-            }
-            Assert.Equal(2, op.Pages.PageManager.PageCount);
-            for (int p = 0; p < 2; p++)
-            {
-                op.Pages.PageManager.PageIndex = p;
-                op.Pages.RowIndex = p;
-                Assert.Equal(p + 1, op.Pages.GetValueLong());
-                Assert.Equal(10.0 * (p + 1), op.PageAmount.GetValueDouble());
-                Assert.Equal("t", op.PageAmountUnit.Value);
-            }
-            BPRange range = op.Temp.Ranges[5];
-            Assert.Equal(1, range.LowValue);
-            Assert.Equal(9, range.HighValue);
-            op.Comment.RowIndex = 1;
-            Assert.Equal("mix slowly", op.Comment.Value);
-            LoadTests.AssertTiming(op);
+            LoadTests.AssertValues(op);
         }
 
         [Fact]
