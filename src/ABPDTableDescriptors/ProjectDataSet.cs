@@ -349,112 +349,77 @@ namespace BelneLia.BatchPlus.ABPDTableDescriptors.ProjectDataSetTableAdapters
     /// <summary>
     /// Reads the PREFER-UnitsOfMeasureSet table.
     /// </summary>
-    public class PREFER_UnitsOfMeasureSetTableAdapter : DescriptorTableAdapter
+    public class PREFER_UnitsOfMeasureSetTableAdapter : DescriptorTableAdapter<ProjectDataSet._PREFER_UnitsOfMeasureSetDataTable>
     {
         public PREFER_UnitsOfMeasureSetTableAdapter()
             : base("[PREFER-UnitsOfMeasureSet]")
         {
-        }
-
-        public int Fill(ProjectDataSet._PREFER_UnitsOfMeasureSetDataTable dataTable)
-        {
-            return FillTable(dataTable, null);
         }
     }
 
     /// <summary>
     /// Reads the PREFER-Models table.
     /// </summary>
-    public class PREFER_ModelsTableAdapter : DescriptorTableAdapter
+    public class PREFER_ModelsTableAdapter : DescriptorTableAdapter<ProjectDataSet._PREFER_ModelsDataTable>
     {
         public PREFER_ModelsTableAdapter()
             : base("[PREFER-Models]")
         {
-        }
-
-        public int Fill(ProjectDataSet._PREFER_ModelsDataTable dataTable)
-        {
-            return FillTable(dataTable, null);
         }
     }
 
     /// <summary>
     /// Reads the PREFER-OperationDefaults table.
     /// </summary>
-    public class PREFER_OperationDefaultsTableAdapter : DescriptorTableAdapter
+    public class PREFER_OperationDefaultsTableAdapter : DescriptorTableAdapter<ProjectDataSet._PREFER_OperationDefaultsDataTable>
     {
         public PREFER_OperationDefaultsTableAdapter()
             : base("[PREFER-OperationDefaults]")
         {
-        }
-
-        public int Fill(ProjectDataSet._PREFER_OperationDefaultsDataTable dataTable)
-        {
-            return FillTable(dataTable, null);
         }
     }
 
     /// <summary>
     /// Reads the PREFER-VaporEmissionModels table.
     /// </summary>
-    public class PREFER_VaporEmissionModelsTableAdapter : DescriptorTableAdapter
+    public class PREFER_VaporEmissionModelsTableAdapter : DescriptorTableAdapter<ProjectDataSet._PREFER_VaporEmissionModelsDataTable>
     {
         public PREFER_VaporEmissionModelsTableAdapter()
             : base("[PREFER-VaporEmissionModels]")
         {
-        }
-
-        public int Fill(ProjectDataSet._PREFER_VaporEmissionModelsDataTable dataTable)
-        {
-            return FillTable(dataTable, null);
         }
     }
 
     /// <summary>
     /// Reads the TblCommentLibrary table.
     /// </summary>
-    public class TblCommentLibraryTableAdapter : DescriptorTableAdapter
+    public class TblCommentLibraryTableAdapter : DescriptorTableAdapter<ProjectDataSet.TblCommentLibraryDataTable>
     {
         public TblCommentLibraryTableAdapter()
             : base("TblCommentLibrary")
         {
-        }
-
-        public int Fill(ProjectDataSet.TblCommentLibraryDataTable dataTable)
-        {
-            return FillTable(dataTable, null);
         }
     }
 
     /// <summary>
     /// Reads the PREFER-PhysicalPropertyModels table.
     /// </summary>
-    public class PREFER_PhysicalPropertyModelsTableAdapter : DescriptorTableAdapter
+    public class PREFER_PhysicalPropertyModelsTableAdapter : DescriptorTableAdapter<ProjectDataSet._PREFER_PhysicalPropertyModelsDataTable>
     {
         public PREFER_PhysicalPropertyModelsTableAdapter()
             : base("[PREFER-PhysicalPropertyModels]")
         {
-        }
-
-        public int Fill(ProjectDataSet._PREFER_PhysicalPropertyModelsDataTable dataTable)
-        {
-            return FillTable(dataTable, null);
         }
     }
 
     /// <summary>
     /// Reads the PREFER-DefaultECP table.
     /// </summary>
-    public class PREFER_DefaultECPTableAdapter : DescriptorTableAdapter
+    public class PREFER_DefaultECPTableAdapter : DescriptorTableAdapter<ProjectDataSet._PREFER_DefaultECPDataTable>
     {
         public PREFER_DefaultECPTableAdapter()
             : base("[PREFER-DefaultECP]")
         {
-        }
-
-        public int Fill(ProjectDataSet._PREFER_DefaultECPDataTable dataTable)
-        {
-            return FillTable(dataTable, null);
         }
     }
 }

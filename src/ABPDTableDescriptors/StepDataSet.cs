@@ -776,169 +776,99 @@ namespace BelneLia.BatchPlus.ABPDTableDescriptors.StepDataSetTableAdapters
     /// <summary>
     /// Reads the Step table.
     /// </summary>
-    public class StepTableAdapter : DescriptorTableAdapter
+    public class StepTableAdapter : DescriptorTableAdapter<StepDataSet.StepDataTable>
     {
         public StepTableAdapter()
             : base("Step")
         {
-        }
-
-        public int Fill(StepDataSet.StepDataTable dataTable)
-        {
-            return FillTable(dataTable, null);
         }
     }
 
     /// <summary>
     /// Reads the UnitProcedure table.
     /// </summary>
-    public class UnitProcedureTableAdapter : DescriptorTableAdapter
+    public class UnitProcedureTableAdapter : DescriptorTableAdapter<StepDataSet.UnitProcedureDataTable>
     {
         public UnitProcedureTableAdapter()
             : base("UnitProcedure")
         {
-        }
-
-        public int Fill(StepDataSet.UnitProcedureDataTable dataTable)
-        {
-            return FillTable(dataTable, null);
         }
     }
 
     /// <summary>
     /// Reads the Operation-To-UnitProcedure table.
     /// </summary>
-    public class Operation_To_UnitProcedureTableAdapter : DescriptorTableAdapter
+    public class Operation_To_UnitProcedureTableAdapter : DescriptorTableAdapter<StepDataSet._Operation_To_UnitProcedureDataTable>
     {
         public Operation_To_UnitProcedureTableAdapter()
             : base("[Operation-To-UnitProcedure]")
         {
-        }
-
-        public int Fill(StepDataSet._Operation_To_UnitProcedureDataTable dataTable)
-        {
-            return FillTable(dataTable, null);
         }
     }
 
     /// <summary>
     /// Reads the StepActivityCoefficients table.
     /// </summary>
-    public class StepActivityCoefficientsTableAdapter : DescriptorTableAdapter
+    public class StepActivityCoefficientsTableAdapter : DescriptorTableAdapter<StepDataSet.StepActivityCoefficientsDataTable>
     {
         public StepActivityCoefficientsTableAdapter()
             : base("StepActivityCoefficients")
         {
-        }
-
-        public int Fill(StepDataSet.StepActivityCoefficientsDataTable dataTable)
-        {
-            return FillTable(dataTable, null);
         }
     }
 
     /// <summary>
     /// Reads and writes the Operation table.
     /// </summary>
-    public class OperationTableAdapter : DescriptorTableAdapter
+    public class OperationTableAdapter : UpdatingTableAdapter<StepDataSet.OperationDataTable>
     {
         public OperationTableAdapter()
             : base("Operation", "OperationID")
         {
-        }
-
-        public int Fill(StepDataSet.OperationDataTable dataTable)
-        {
-            return FillTable(dataTable, null);
-        }
-
-        public int Update(StepDataSet.OperationDataTable dataTable)
-        {
-            return UpdateTable(dataTable);
         }
     }
 
     /// <summary>
     /// Reads and writes the TblGroupData table.
     /// </summary>
-    public class TblGroupDataTableAdapter : DescriptorTableAdapter
+    public class TblGroupDataTableAdapter : UpdatingTableAdapter<StepDataSet.TblGroupDataDataTable>
     {
         public TblGroupDataTableAdapter()
             : base("TblGroupData", "GroupID")
         {
-        }
-
-        public int Fill(StepDataSet.TblGroupDataDataTable dataTable)
-        {
-            return FillTable(dataTable, null);
-        }
-
-        public int Update(StepDataSet.TblGroupDataDataTable dataTable)
-        {
-            return UpdateTable(dataTable);
         }
     }
 
     /// <summary>
     /// Reads and writes the TblFieldData table.
     /// </summary>
-    public class TblFieldDataTableAdapter : DescriptorTableAdapter
+    public class TblFieldDataTableAdapter : UpdatingTableAdapter<StepDataSet.TblFieldDataDataTable>
     {
         public TblFieldDataTableAdapter()
             : base("TblFieldData", "FieldID")
         {
-        }
-
-        public int Fill(StepDataSet.TblFieldDataDataTable dataTable)
-        {
-            return FillTable(dataTable, null);
-        }
-
-        public int Update(StepDataSet.TblFieldDataDataTable dataTable)
-        {
-            return UpdateTable(dataTable);
         }
     }
 
     /// <summary>
     /// Reads and writes the TblRangeData table.
     /// </summary>
-    public class TblRangeDataTableAdapter : DescriptorTableAdapter
+    public class TblRangeDataTableAdapter : UpdatingTableAdapter<StepDataSet.TblRangeDataDataTable>
     {
         public TblRangeDataTableAdapter()
             : base("TblRangeData", "RangeID")
         {
-        }
-
-        public int Fill(StepDataSet.TblRangeDataDataTable dataTable)
-        {
-            return FillTable(dataTable, null);
-        }
-
-        public int Update(StepDataSet.TblRangeDataDataTable dataTable)
-        {
-            return UpdateTable(dataTable);
         }
     }
 
     /// <summary>
     /// Reads and writes the OperationConditionalLogicParameter table.
     /// </summary>
-    public class OperationConditionalLogicParameterTableAdapter : DescriptorTableAdapter
+    public class OperationConditionalLogicParameterTableAdapter : UpdatingTableAdapter<StepDataSet.OperationConditionalLogicParameterDataTable>
     {
         public OperationConditionalLogicParameterTableAdapter()
             : base("OperationConditionalLogicParameter", "ID")
         {
-        }
-
-        public int Fill(StepDataSet.OperationConditionalLogicParameterDataTable dataTable)
-        {
-            return FillTable(dataTable, null);
-        }
-
-        public int Update(StepDataSet.OperationConditionalLogicParameterDataTable dataTable)
-        {
-            return UpdateTable(dataTable);
         }
     }
 

@@ -304,4 +304,37 @@ namespace BelneLia.BatchPlus.ABPDTableDescriptors
             return OleDbType.VarWChar;
         }
     }
+    /// <summary>
+    /// A table adapter whose Fill reads every row of its table.
+    /// </summary>
+    public abstract class DescriptorTableAdapter<TTable> : DescriptorTableAdapter
+        where TTable : DataTable
+    {
+        protected DescriptorTableAdapter(string sourceTable, params string[] keyColumns)
+            : base(sourceTable, keyColumns)
+        {
+        }
+
+        public int Fill(TTable dataTable)
+        {
+            return FillTable(dataTable, null);
+        }
+    }
+
+    /// <summary>
+    /// A table adapter that also writes its table's changes back.
+    /// </summary>
+    public abstract class UpdatingTableAdapter<TTable> : DescriptorTableAdapter<TTable>
+        where TTable : DataTable
+    {
+        protected UpdatingTableAdapter(string sourceTable, params string[] keyColumns)
+            : base(sourceTable, keyColumns)
+        {
+        }
+
+        public int Update(TTable dataTable)
+        {
+            return UpdateTable(dataTable);
+        }
+    }
 }
