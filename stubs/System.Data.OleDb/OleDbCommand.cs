@@ -90,26 +90,21 @@ namespace System.Data.OleDb
 
         public override int ExecuteNonQuery()
         {
-            using (SqliteCommand command = Prepare(out OleDbConnection connection))
-            {
-                try
-                {
-                    return command.ExecuteNonQuery();
-                }
-                catch (SqliteException e)
-                {
-                    throw new OleDbException(e.Message, e);
-                }
-            }
+            return Execute(command => command.ExecuteNonQuery());
         }
 
         public override object ExecuteScalar()
+        {
+            return Execute(command => command.ExecuteScalar());
+        }
+
+        private T Execute<T>(Func<SqliteCommand, T> run)
         {
             using (SqliteCommand command = Prepare(out OleDbConnection connection))
             {
                 try
                 {
-                    return command.ExecuteScalar();
+                    return run(command);
                 }
                 catch (SqliteException e)
                 {
