@@ -122,6 +122,7 @@ namespace BackEnd.Tests
                 models.Add(model.GetValueLong());
             }
             Assert.Equal(new long?[] { 3, 31, 3, 31, 7 }, models.ToArray());
+            Assert.Equal(5, model.Count);
 
             // "No Calculation" leaves the models alone.
             DataOperation none = MakeOperation(db, out grid, out single);

@@ -136,12 +136,22 @@ namespace BackEnd.Tests
         public void AnElementWithoutAStoredRowGetsItsDefault()
         {
             var db = StepWithOperation();
+            // The grid is stored with its middle row blank, row 3 before row 1.
             TestDb.Run(db.Paths.FullPathStepDatabase,
-                "INSERT INTO TblGroupData VALUES (2, 7, 200076, NULL, 300);" +
-                "INSERT INTO TblFieldData (FieldID, GroupID, FieldTypeID, LongValue) VALUES (7, 2, 100110, 1);");
+                "INSERT INTO TblGroupData VALUES (1, 7, 200003, NULL, NULL), (2, 7, 200076, NULL, 300);" +
+                "INSERT INTO TblFieldData (FieldID, GroupID, FieldTypeID, SubGroupIndex, LongValue, DoubleValue, UOM) VALUES (7, 2, 100110, NULL, 1, NULL, NULL)," +
+                "(1, 1, 100105, 3, NULL, 9, 'L'), (2, 1, 100104, 3, 33, NULL, NULL), (3, 1, 100104, 1, 11, NULL, NULL), (4, 1, 100105, 1, NULL, 5, 'L');");
             var op = new Charge(db);
 
             OperationsDataManager.GetOperationsDataManagerSingleton().LoadDataValues(op.Dop, db.Paths);
+
+            var rows = new List<string>();
+            for (int i = 0; i < op.Grid.Count; i++)
+            {
+                op.Grid.RowIndex = op.Amount.RowIndex = op.AmountUnit.RowIndex = i;
+                rows.Add(op.Grid.Value + " " + op.Amount.Value + " " + op.AmountUnit.Value);
+            }
+            Assert.Equal(new[] { "11 5 L", "  ", "33 9 L" }, rows);
 
             op.Pages.PageManager.PageIndex = 0;
             Assert.Equal("kg", op.PageAmountUnit.Value);

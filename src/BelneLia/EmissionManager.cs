@@ -919,12 +919,11 @@ namespace BelneLia
                     {
                         int IndexExist = deEquipList.Count;
                         deEquipList.PageAppend();
-                        // The row is added after PageAppend, and RowIndex is set to the old count,
-                        // so both elements write into the newly created row.
+                        // The row is added after PageAppend; the model column gets it from the same
+                        // Add, and RowIndex is set to the old count, so both write into the new row.
                         deEquipList.Add();
                         deEquipList.RowIndex = IndexExist;
                         deEquipList.SetValue(equipID);
-                        deModelID.Add();
                         deModelID.RowIndex = IndexExist;
                         deModelID.SetValue((Int64)iter);
                         deEquipList.IsDefaultValue = true;

@@ -977,13 +977,15 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                                 {
                                     dataelement.RowIndex = arrayIndex;
                                 }
-                                // A row past the end of the column is appended and the row index
-                                // is moved to the new last row, whatever index was requested.
+                                // Rows are appended up to the requested row, so the cells of one
+                                // stored row land together on the row its index gives.
                                 if (dataelement.RowIndex >= dataelement.Count)
                                 {
 
-                                    dataelement.Add();
-                                    dataelement.RowIndex = dataelement.Count - 1;
+                                    while (dataelement.RowIndex >= dataelement.Count)
+                                    {
+                                        dataelement.Add();
+                                    }
 
                                     foreach (DataElement retainer in dataelement.AssociatedElements)
                                     {
