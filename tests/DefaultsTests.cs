@@ -21,7 +21,7 @@ namespace BackEnd.Tests
             Assert.Equal("L/min", leakRate.UOM);
             Assert.Equal(7, map.GetDefault(new Key("double", 42, 0, 200612, 100659)).SecondaryValue);
             // Drying defaults come from the embedded internal defaults.
-            Assert.Equal(0, map.GetDefault(new Key("double", 18, 0, 200158, 100228)).Value);
+            Assert.Equal("Dry", map.GetDefault(new Key("string", 18, 0, 200158, 100231)).UOM);
             Assert.Null(map.GetDefault(new Key("double", 20, 0, 200026, 100104)));
         }
 
@@ -120,10 +120,11 @@ namespace BackEnd.Tests
         [Fact]
         public void DryingDefaultsFollowTheBasisAndTheModelType()
         {
-            TestDb db = NewProject("INSERT INTO [PREFER-OperationDefaults] VALUES (105, 0.2, 'm/s'), (106, 0.4, 'm/s'), (107, 5, NULL), (108, 9, NULL);", "");
+            TestDb db = NewProject("INSERT INTO [PREFER-OperationDefaults] VALUES (1, 99, NULL), (104, 38.5, 'C'), (105, 0.2, 'm/s'), (106, 0.4, 'm/s'), (107, 5, NULL), (108, 9, NULL), (109, 35, 'C');", "");
             var dop = new DataOperation(72, 7, 1, db.Paths);
             DataElement basis = dop.AddDataElement(new Key("string", 72, 0, 200158, 100231));
             DataElement surfaceFlowRate = dop.AddDataElement(new Key("double", 72, 0, 200158, 100229));
+            DataElement saturationTemperature = dop.AddDataElement(new Key("double", 72, 0, 200158, 100228));
             DataElement modelType = dop.AddDataElement(new Key("long", 72, 0, 200509, 100107));
             DataElement dryBasisNumber = dop.AddDataElement(new Key("double", 72, 0, 200158, 100048));
             DefaultValuesManager dvm = DefaultValuesManager.GetDefaultValuesManager(db.Paths);
@@ -133,6 +134,7 @@ namespace BackEnd.Tests
             Assert.Equal("0.4", dvm.GetDefaultValue(surfaceFlowRate, dop, db.Paths));
             basis.Value = "wet";
             Assert.Equal("0.2", dvm.GetDefaultValue(surfaceFlowRate, dop, db.Paths));
+            Assert.Equal("35", dvm.GetDefaultValue(saturationTemperature, dop, db.Paths));
             modelType.SetValue(73L);
             Assert.Equal("9", dvm.GetDefaultValue(dryBasisNumber, dop, db.Paths));
             modelType.SetValue(14L);
@@ -234,7 +236,7 @@ namespace BackEnd.Tests
         public void DefaultValueUpdatedRereadsThePreferences()
         {
             var db = new TestDb();
-            TestDb.Run(db.Paths.FullPathProject, "INSERT INTO [PREFER-OperationDefaults] VALUES (101, 2.5, 'L/min'), (104, 60, 'C');");
+            TestDb.Run(db.Paths.FullPathProject, "INSERT INTO [PREFER-OperationDefaults] VALUES (101, 2.5, 'L/min'), (104, 60, 'C'), (109, 35, 'C');");
             DefaultValueMapManager map = DefaultValueMapManager.GetDefaultValueMapManager(db.Paths);
             Assert.Equal(60, map.GetDefault(new Key("double", 18, 0, 200158, 100228)).SecondaryValue);
             TestDb.Run(db.Paths.FullPathProject, "UPDATE [PREFER-OperationDefaults] SET CurrentDefaultValue = 3.5 WHERE OPDefaultID = 101; DELETE FROM [PREFER-OperationDefaults] WHERE OPDefaultID = 104;");
@@ -242,9 +244,9 @@ namespace BackEnd.Tests
             DefaultValueMapManager.DefaultValueUpdated(db.Paths);
 
             Assert.Equal(3.5, map.GetDefault(new Key("double", 20, 0, 200026, 100103)).Value);
-            // The embedded default keeps its value and loses the preference that was removed.
+            // The saturation temperature keeps its wet preference and loses the dry one that was removed.
             DefaultValue saturationTemperature = map.GetDefault(new Key("double", 18, 0, 200158, 100228));
-            Assert.Equal(0, saturationTemperature.Value);
+            Assert.Equal(35, saturationTemperature.Value);
             Assert.Null(saturationTemperature.SecondaryValue);
         }
     }
