@@ -180,21 +180,12 @@ namespace BackEnd.Tests
         }
 
         [Fact]
-        public void GetDefaultUOMReadsThePreferredUnitSet()
+        public void ADataDialogLaunchRereadsThePreferredUnits()
         {
             TestDb db = NewProject("INSERT INTO TblUOMSetDetail VALUES (1, 'Flow Rate', 'L/min'), (2, 'Flow Rate', 'kg/h');", "");
             DefaultValuesManager dvm = DefaultValuesManager.GetDefaultValuesManager(db.Paths);
-
             Assert.Equal("L/min", dvm.GetDefaultUOM(TypeUnitOfMeasure.FLOW_RATE));
             Assert.Equal("", dvm.GetDefaultUOM(TypeUnitOfMeasure.Density));
-        }
-
-        [Fact]
-        public void ADataDialogLaunchRereadsThePreferredUnits()
-        {
-            TestDb db = NewProject("INSERT INTO TblUOMSetDetail VALUES (1, 'Flow Rate', 'L/min');", "");
-            DefaultValuesManager dvm = DefaultValuesManager.GetDefaultValuesManager(db.Paths);
-            Assert.Equal("L/min", dvm.GetDefaultUOM(TypeUnitOfMeasure.FLOW_RATE));
             TestDb.Run(db.Paths.FullPathProject, "UPDATE TblUOMSetDetail SET Unit = 'm3/h';");
 
             Assert.Equal("L/min", dvm.GetDefaultUOM(TypeUnitOfMeasure.FLOW_RATE));

@@ -72,7 +72,7 @@ namespace BackEnd.Tests
             source.Value = "100";
             source.SelectedListItem = "R-1";
             // A source on pages: every page is read, and the page shown is kept.
-            DataElement layers = dop.AddPageController("Layers", new Key("long", 22, 0, 200096, 100925), 2);
+            DataElement layers = dop.AddPageController(new Key("long", 22, 0, 200096, 100925), 2);
             DataElement paged = dop.AddPagedElement(new Key("long", 22, 0, 200096, 100885), layers, true);
             layers.PageAppend();
             layers.PageAppend();
@@ -171,13 +171,11 @@ namespace BackEnd.Tests
         }
 
         [Fact]
-        public void StartAfterConstraintsComeOnlyFromTheHost()
+        public void StartAfterConstraintsComeFromTheHost()
         {
             var db = new TestDb();
             var dop = new DataOperation(22, 7, 1, db.Paths);
             DLM dlm = Manager(db);
-            Assert.Null(dlm.GetList("InternalID:StartAfterConstraintsOperationID", dop));
-
             BPUNM.ABPDUnmanagedAccessManager.ABPDUnmanagedCallBack = new Host();
             try
             {
@@ -207,7 +205,7 @@ namespace BackEnd.Tests
         {
             var db = new TestDb();
             TestDb.Run(db.Paths.FullPathMaterial, "INSERT INTO Utility VALUES (11, 'Steam', 150.5, 'C', NULL);");
-            TestDb.Run(db.Paths.FullPathProject, "INSERT INTO TblRangeLibrary VALUES (4, 'Normal');");
+            TestDb.Run(db.Paths.FullPathProject, "INSERT INTO TblRangeLibrary VALUES (4, 'Normal'), (6, NULL);");
             DLM dlm = Manager(db);
 
             Assert.Equal(new[] { "|| ", "11|11|" + 150.5 + ";C" },

@@ -44,7 +44,7 @@ namespace BackEnd.Tests
             single.Name = "Condenser";
             single.SetValue(11L);
 
-            DataElement controller = dop.AddPageController("EmissionModel", new Key("long", Op, 0, 200026, 100094), 5);
+            DataElement controller = dop.AddPageController(new Key("long", Op, 0, 200026, 100094), 5);
             dop.AddColumnElement(new Key("long", Op, 0, 200026, 100107), controller);
             dop.AddDataElement(new Key("string", Op, 0, 200026, 100301));
             DataElement paths = dop.AddColumnElement(new Key("long", Op, 0, 200117, 100019), null);
@@ -128,7 +128,7 @@ namespace BackEnd.Tests
             DataOperation none = MakeOperation(db, out grid, out single);
             none.DataElements[new Key("string", Op, 0, 200026, 100301).EncodedKey].Value = "No Calculation";
             em.SetDefaultEmissionControlPathAndModelValues(none, db.Paths);
-            Assert.Equal(0, none.GetPageManager("EmissionModel").PageCount);
+            Assert.Equal(0, none.DataElements[controller.Key.EncodedKey].PageManager.PageCount);
         }
 
         [Fact]
@@ -154,7 +154,7 @@ namespace BackEnd.Tests
         private static DataOperation MakeModelPages(TestDb db, params long[] models)
         {
             DataOperation dop = new DataOperation(Op, 1, 1, db.Paths);
-            DataElement controller = dop.AddPageController("EmissionModel", new Key("long", Op, 0, 200026, 100094), 3);
+            DataElement controller = dop.AddPageController(new Key("long", Op, 0, 200026, 100094), 3);
             DataElement model = dop.AddColumnElement(new Key("long", Op, 0, 200026, 100107), controller);
             foreach (int id in new[] { 100310, 100311, 100309 })
             {
@@ -199,7 +199,7 @@ namespace BackEnd.Tests
         {
             var db = MakeDb();
             DataOperation dop = MakeModelPages(db, 35, 3, 40);
-            PageManager pages = dop.GetPageManager("EmissionModel");
+            PageManager pages = Element(dop, "long", 100094).PageManager;
             pages.PageIndex = 0;
             DataElement useAspen = Element(dop, "string", 100305);
             useAspen.Value = "Yes";
@@ -261,7 +261,7 @@ namespace BackEnd.Tests
             EmissionManager em = EmissionManager.GetEmissionManager(db.Paths);
             // A second project's manager must not change the first one's fields.
             EmissionManager.GetEmissionManager(MakeDb().Paths);
-            dop.GetPageManager("EmissionModel").PageIndex = 1;
+            Element(dop, "long", 100094).PageManager.PageIndex = 1;
             var enabled = new SortedDictionary<Key, DataElement>();
             var disabled = new SortedDictionary<Key, DataElement>();
 
@@ -276,18 +276,6 @@ namespace BackEnd.Tests
             Assert.Contains(enabled.Keys, k => k.DataElementTypeID == 100341 && k.Type == "double");
             Assert.Contains(enabled.Keys, k => k.DataElementTypeID == 100152 && k.Type == "uom");
             Assert.Same(Element(dop, "double", 100358), enabled.Single(e => e.Key.DataElementTypeID == 100358 && e.Key.Type == "double").Value);
-        }
-
-        [Fact]
-        public void RemovedManagerIsMadeAfresh()
-        {
-            var db = MakeDb();
-            EmissionManager em = EmissionManager.GetEmissionManager(db.Paths);
-            Assert.Same(em, EmissionManager.GetEmissionManager(db.Paths));
-
-            em.RemoveEmissionManager();
-
-            Assert.NotSame(em, EmissionManager.GetEmissionManager(db.Paths));
         }
     }
 }

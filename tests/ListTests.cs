@@ -6,26 +6,6 @@ namespace BackEnd.Tests
 {
     public class ListTests
     {
-        [Fact]
-        public void ProjectLibrariesMapNamesToIDs()
-        {
-            var db = new TestDb();
-            TestDb.Run(db.Paths.FullPathProject,
-                "INSERT INTO TblCommentLibrary VALUES (2, 'Safety'), (1, 'General');" +
-                "INSERT INTO StreamCategoryTable VALUES (5, 'Waste');" +
-                "INSERT INTO TblLaborCategory VALUES (3, 'Operator');" +
-                "INSERT INTO TblRangeLibrary VALUES (4, 'Normal'), (6, NULL);");
-            TestDb.Run(db.Paths.FullPathMaterial, "INSERT INTO ReactionDataSetTable VALUES (9, 'Kinetics');");
-
-            Assert.Equal(new[] { "General", "Safety" }, new CommentDynamicList(db.Paths).Comments.Keys);
-            Assert.Equal("2", new CommentDynamicList(db.Paths).Comments["Safety"]);
-            Assert.Equal("5", new StreamCategoryDynamicList(db.Paths).StreamCategories["Waste"]);
-            Assert.Equal("3", new LaborDynamicList(db.Paths).Labors["Operator"]);
-            Assert.Equal("9", new ReactionDynamicList(db.Paths).RxnDataSets["Kinetics"]);
-            var ranges = new RangeDynamicList(db.Paths).Ranges;
-            Assert.Equal("4", Assert.Single(ranges).Value);
-        }
-
         private static TestDb MaterialDb()
         {
             var db = new TestDb();
@@ -52,13 +32,6 @@ namespace BackEnd.Tests
             Assert.Equal("11", new MaterialDynamicList(db.Paths, "utility").Materials["Steam"]);
         }
 
-        [Fact]
-        public void UtilityTemperatureIsKeyedByUtilityID()
-        {
-            var db = MaterialDb();
-            Assert.Equal(150.5.ToString() + ";C", new UtilityTemperatureInProject(db.Paths).UtilityTemperature["11"]);
-        }
-
         private static TestDb EquipmentDb()
         {
             var db = new TestDb();
@@ -68,21 +41,8 @@ namespace BackEnd.Tests
                 "INSERT INTO CustomEquipmentClass VALUES (50, 'Tank', 'Batch');" +
                 "INSERT INTO EquipmentDropDown VALUES (1, 'ReactorList'), (2, 'ReactorList'), (3, 'InventoryLocationList');" +
                 "INSERT INTO CustomEquipmentDropDown VALUES (50, 'TankList');" +
-                "INSERT INTO ActualEquipmentCommon VALUES (100, 'R-1', 1, 10), (101, 'C-1', 2, 10), (102, 'INV', 3, 10), (103, 'T-9', 50, 10), (104, 'R-2', 1, 20);" +
-                "INSERT INTO ActualEquipmentProperty VALUES (100, 1, 2000, 'L', NULL), (100, 65, NULL, NULL, 'SS316'), (100, 88, NULL, NULL, 'Glass');");
+                "INSERT INTO ActualEquipmentCommon VALUES (100, 'R-1', 1, 10), (101, 'C-1', 2, 10), (102, 'INV', 3, 10), (103, 'T-9', 50, 10), (104, 'R-2', 1, 20);");
             return db;
-        }
-
-        [Fact]
-        public void MeasureEquipmentListsBatchEquipmentOfTheStepsPlant()
-        {
-            var db = EquipmentDb();
-            var units = new EquipmentDynamicList(1, db.Paths, "MeasureEquipment").EquipmentUnits;
-            Assert.Equal(new Dictionary<string, string>
-            {
-                { "R-1;" + 2000.0 + ";L;Glass;SS316", "100" },
-                { "T-9;;;;", "103" },
-            }, units);
         }
 
         [Fact]

@@ -30,7 +30,7 @@ namespace BackEnd.Tests
                 Grid = Dop.AddColumnElement(new Key("long", Op, 0, 200003, 100104), null);
                 Amount = Dop.AddColumnElement(new Key("double", Op, 0, 200003, 100105), Grid);
                 AmountUnit = Dop.AddUnitElement(Amount, "MassList");
-                Pages = Dop.AddPageController("Charges", new Key("long", Op, 0, 200076, 100110), 5);
+                Pages = Dop.AddPageController(new Key("long", Op, 0, 200076, 100110), 5);
                 PageAmount = Dop.AddPagedElement(new Key("double", Op, 0, 200076, 100111), Pages, false);
                 PageAmountUnit = Dop.AddUnitElement(PageAmount, "MassList");
                 // Comments: one row per comment type of the library, numbered by the dialog.
@@ -298,7 +298,7 @@ namespace BackEnd.Tests
                 Dop = new DataOperation(90, 9, 1, db.Paths);
                 Separation = Dop.AddDataElement(new Key("string", 90, 0, 200515, 100998));
                 Layers = Dop.AddColumnElement(new Key("string", 90, 0, 200096, 100788), null);
-                Component = Dop.AddPageController("Components", new Key("long", 90, 0, 200096, 100925), 10);
+                Component = Dop.AddPageController(new Key("long", 90, 0, 200096, 100925), 10);
                 Layer = Dop.AddPagedElement(new Key("string", 90, 0, 200096, 100785), Component, true);
                 Amount = Dop.AddPagedElement(new Key("double", 90, 0, 200096, 100989), Component, true);
                 foreach (DataElement de in new[] { Component, Layer, Amount })
@@ -352,7 +352,7 @@ namespace BackEnd.Tests
                 "(1, 1, 100094, 40, NULL), (2, 1, 100107, 3, NULL), (3, 1, 100101, NULL, 1.5), (4, 2, 100094, 12, NULL), (5, 2, 100107, 4, NULL), (6, 2, 100101, NULL, 2.5);");
             TestDb.Run(db.Paths.FullPathProject, "INSERT INTO [PREFER-UnitsOfMeasureSet] VALUES (1);");
             var dop = new DataOperation(22, 9, 1, db.Paths);
-            DataElement equipment = dop.AddPageController("Equipment", new Key("long", 22, 0, 200026, 100094), 5);
+            DataElement equipment = dop.AddPageController(new Key("long", 22, 0, 200026, 100094), 5);
             DataElement model = dop.AddColumnElement(new Key("long", 22, 0, 200026, 100107), null);
             DataElement rate = dop.AddPagedElement(new Key("double", 22, 0, 200026, 100101), equipment, false);
 

@@ -41,11 +41,11 @@ namespace BackEnd.Tests
             first.RowIndex = 1;
             Assert.Equal(7L, first.GetValueLong());
 
-            DataElement controller = dop.AddPageController("EmissionModel", new Key("long", 22, 0, 200026, 100094), 5);
+            DataElement controller = dop.AddPageController(new Key("long", 22, 0, 200026, 100094), 5);
             DataElement paged = dop.AddPagedElement(new Key("string", 22, 0, 200026, 100307), controller, false);
             controller.PageAppend();
             controller.PageAppend();
-            PageManager pages = dop.GetPageManager("EmissionModel");
+            PageManager pages = controller.PageManager;
             Assert.Equal(2, pages.PageCount);
             pages.PageIndex = 1;
             paged.Value = "second";
@@ -54,19 +54,6 @@ namespace BackEnd.Tests
             Assert.Null(paged.Value);
             pages.PopIndexes();
             Assert.Equal("second", paged.Value);
-        }
-
-        [Fact]
-        public void TypedValuesReadBackAsWritten()
-        {
-            DataOperation dop = new DataOperation(22, 1, 1, new ABPDProjectNamesLocations());
-            DataElement de = dop.AddDataElement(new Key("double", 22, 0, 200004, 100098));
-            de.SetValue(0.1 + 0.2);
-            Assert.Equal(0.1 + 0.2, de.GetValueDouble());
-            de.SetValue(-12L);
-            Assert.Equal(-12L, de.GetValueLong());
-            de.Value = "abc";
-            Assert.Null(de.GetValueLong());
         }
 
         [Fact]

@@ -270,38 +270,7 @@ namespace BelneLia.BatchPlus.ABPDTableDescriptors
         private static OleDbParameter Parameter(DataColumn column, DataRowVersion version)
         {
             string name = (version == DataRowVersion.Original ? "Original_" : "") + column.ColumnName;
-            OleDbParameter parameter = new OleDbParameter(name, OleDbTypeOf(column.DataType), 0, column.ColumnName);
-            parameter.SourceVersion = version;
-            return parameter;
-        }
-
-        private static OleDbType OleDbTypeOf(Type type)
-        {
-            if (type == typeof(int))
-            {
-                return OleDbType.Integer;
-            }
-            if (type == typeof(short))
-            {
-                return OleDbType.SmallInt;
-            }
-            if (type == typeof(long))
-            {
-                return OleDbType.BigInt;
-            }
-            if (type == typeof(double))
-            {
-                return OleDbType.Double;
-            }
-            if (type == typeof(bool))
-            {
-                return OleDbType.Boolean;
-            }
-            if (type == typeof(DateTime))
-            {
-                return OleDbType.Date;
-            }
-            return OleDbType.VarWChar;
+            return new OleDbParameter { ParameterName = name, SourceColumn = column.ColumnName, SourceVersion = version };
         }
     }
     /// <summary>

@@ -598,7 +598,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                                           }
                                           else
                                           {
-                                             ProcessDataElementValue( q, fieldRow, dop, ds, tManager, null );
+                                             ProcessDataElementValue( q, fieldRow, dop, ds, tManager );
                                           }
                                        }
                                     }
@@ -630,7 +630,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                                           fieldRow = ds.TblFieldData.NewTblFieldDataRow();
                                           fieldRow.GroupID = groupRow.GroupID;
 
-                                          ProcessDataElementValue( q, fieldRow, dop, ds, tManager, null );
+                                          ProcessDataElementValue( q, fieldRow, dop, ds, tManager );
                                        }
                                     }
                                  }
@@ -693,7 +693,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                                              // as 1.
                                              fieldRow.SubGroupIndex = i + 1;
 
-                                             ProcessDataElementValue( row, fieldRow, dop, ds, tManager, null );
+                                             ProcessDataElementValue( row, fieldRow, dop, ds, tManager );
                                           }
                                        }
                                     }
@@ -763,7 +763,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                                           }
                                        }
 
-                                       ProcessDataElementValue( q, fieldRow, dop, ds, tManager, null );
+                                       ProcessDataElementValue( q, fieldRow, dop, ds, tManager );
                                     }
                                  }
                               }
@@ -1104,7 +1104,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                                                    fieldRow.GroupID = groupRow.GroupID;
                                                    fieldRow.SubGroupIndex = i + 1;
 
-                                                   ProcessDataElementValue( row1, fieldRow, dop, ds, tManager, null );
+                                                   ProcessDataElementValue( row1, fieldRow, dop, ds, tManager );
                                                 }
 
                                              }
@@ -1215,7 +1215,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                                              // passed for it.
                                              if ( row.DataElementID == 100240 ) // Number
                                              {
-                                                ProcessDataElementValue( row, fieldRow, dop, ds, tManager, null );
+                                                ProcessDataElementValue( row, fieldRow, dop, ds, tManager );
                                              }
                                              else
                                              {

@@ -675,7 +675,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
         }
 
         private void ProcessDataElementValue(DataElement deSource, StepDataSet.TblFieldDataRow rFieldSource, DataOperation dop,
-            StepDataSet dsSource, TransformationManager tm, string strValue)
+            StepDataSet dsSource, TransformationManager tm, string strValue = null)
         {
             StepDataSet.TblRangeDataRow rRangeData = null;
             Key kDataBase = null;

@@ -518,15 +518,13 @@ namespace BelneLia.BatchPlus.Types
         {
             get
             {
-                List<DataElement> visited = new List<DataElement>();
                 DataElement de = this;
-                while (de != null && !visited.Contains(de))
+                while (de != null)
                 {
                     if (!de.IsPredicateSelected)
                     {
                         return false;
                     }
-                    visited.Add(de);
                     de = de.predicate;
                 }
                 return true;
@@ -677,15 +675,7 @@ namespace BelneLia.BatchPlus.Types
         private List<Cell> GetRows(bool create)
         {
             int page = CurrentPage;
-            if (page < 0)
-            {
-                if (create)
-                {
-                    throw new InvalidOperationException("Page index " + page + " is not valid.");
-                }
-                return null;
-            }
-            if (page >= pages.Count)
+            if (page < 0 || page >= pages.Count)
             {
                 if (!create)
                 {
@@ -711,10 +701,6 @@ namespace BelneLia.BatchPlus.Types
                 if (!create)
                 {
                     return null;
-                }
-                if (rowIndex < 0)
-                {
-                    throw new InvalidOperationException("Row index " + rowIndex + " is not valid.");
                 }
                 while (rows.Count <= rowIndex)
                 {

@@ -25,7 +25,7 @@ namespace BelneLia.BatchPlus.Types
     /// DataElement amount = dop.AddColumnElement(new Key("double", 22, 0, 200004, 100829), equipment);
     /// dop.AddUnitElement(amount, "AmountList");
     /// // pages: controller, a paged column and a paged single value
-    /// DataElement layers = dop.AddPageController("Layers", new Key("long", 22, 0, 200096, 100925), 10);
+    /// DataElement layers = dop.AddPageController(new Key("long", 22, 0, 200096, 100925), 10);
     /// DataElement component = dop.AddPagedElement(new Key("string", 22, 0, 200096, 100785), layers, true);
     /// DataElement name = dop.AddPagedElement(new Key("string", 22, 0, 200096, 100043), layers, false);
     /// </code>
@@ -40,7 +40,6 @@ namespace BelneLia.BatchPlus.Types
         private readonly Dictionary<ulong, DataElement> dataElements = new Dictionary<ulong, DataElement>();
         private readonly List<DataGroup> dataGroups = new List<DataGroup>();
         private readonly Dictionary<ulong, DataGroup> dataGroupsByKey = new Dictionary<ulong, DataGroup>();
-        private readonly Dictionary<string, PageManager> pageManagers = new Dictionary<string, PageManager>();
 
         /// <param name="operationID">The operation type ID.</param>
         /// <param name="operationsInstanceID">The OperationID of the instance's row in the step database.</param>
@@ -160,15 +159,6 @@ namespace BelneLia.BatchPlus.Types
             return null;
         }
 
-        /// <summary>
-        /// The page manager made under this name by AddPageController, or null.
-        /// </summary>
-        public PageManager GetPageManager(string name)
-        {
-            PageManager pm;
-            return name != null && pageManagers.TryGetValue(name, out pm) ? pm : null;
-        }
-
         #region Building
 
         /// <summary>
@@ -207,24 +197,15 @@ namespace BelneLia.BatchPlus.Types
         }
 
         /// <summary>
-        /// Adds a page controller and makes its page manager, found later by GetPageManager(name).
+        /// Adds a page controller and makes its page manager (the controller's PageManager).
         /// The controller has one row per page; pageSize is the row count of a paged column's page.
         /// </summary>
-        public DataElement AddPageController(string pageManagerName, Key key, int pageSize)
+        public DataElement AddPageController(Key key, int pageSize)
         {
-            if (pageManagerName == null)
-            {
-                throw new ArgumentNullException("pageManagerName");
-            }
-            if (pageManagers.ContainsKey(pageManagerName))
-            {
-                throw new ArgumentException("Page manager " + pageManagerName + " exists already.", "pageManagerName");
-            }
             DataElement de = CreateElement(key, false);
-            PageManager pm = new PageManager(pageManagerName, pageSize);
+            PageManager pm = new PageManager(pageSize);
             pm.SetManagerElement(de);
             Register(de);
-            pageManagers.Add(pageManagerName, pm);
             return de;
         }
 
@@ -234,10 +215,6 @@ namespace BelneLia.BatchPlus.Types
         /// </summary>
         public DataElement AddPagedElement(Key key, DataElement pageController, bool isColumn)
         {
-            if (pageController == null || !pageController.IsPageController)
-            {
-                throw new ArgumentException("Not a page controller.", "pageController");
-            }
             DataElement de = CreateElement(key, isColumn);
             pageController.PageManager.AddManagedElement(de);
             Register(de);
@@ -251,10 +228,6 @@ namespace BelneLia.BatchPlus.Types
         /// </summary>
         public DataElement AddUnitElement(DataElement valueElement, string associatedData)
         {
-            if (valueElement == null)
-            {
-                throw new ArgumentNullException("valueElement");
-            }
             Key unitKey = new Key(valueElement.Key);
             unitKey.Type = TypeValues.UOM;
             DataElement de = CreateElement(unitKey, valueElement.IsColumn);
@@ -288,22 +261,6 @@ namespace BelneLia.BatchPlus.Types
 
         private DataElement CreateElement(Key key, bool isColumn)
         {
-            if (key == null)
-            {
-                throw new ArgumentNullException("key");
-            }
-            if (key.OperationTypeID != operationID)
-            {
-                throw new ArgumentException("The key is of operation type " + key.OperationTypeID + ", not " + operationID + ".", "key");
-            }
-            if (key.SequenceNumber != 0 || key.SubgroupIndex != 0)
-            {
-                throw new ArgumentException("An element key has no sequence number or subgroup index.", "key");
-            }
-            if (dataElements.ContainsKey(key.EncodedKeySegmentType))
-            {
-                throw new ArgumentException("Element " + key.EncodedKeySegmentType + " exists already.", "key");
-            }
             return new DataElement(key, GetOrAddGroup(key), isColumn);
         }
 

@@ -14,7 +14,6 @@ namespace BelneLia.BatchPlus.Types
     /// </summary>
     public class PageManager
     {
-        private readonly string name;
         private readonly int pageSize;
         private readonly List<DataElement> managedElements = new List<DataElement>();
         private readonly Stack<int[]> savedIndexes = new Stack<int[]>();
@@ -22,18 +21,9 @@ namespace BelneLia.BatchPlus.Types
         private int pageIndex;
         private int pageCount;
 
-        internal PageManager(string name, int pageSize)
+        internal PageManager(int pageSize)
         {
-            this.name = name;
             this.pageSize = pageSize;
-        }
-
-        /// <summary>
-        /// The name the operation finds the manager by (DataOperation.GetPageManager).
-        /// </summary>
-        internal string Name
-        {
-            get { return name; }
         }
 
         /// <summary>

@@ -18,11 +18,6 @@ namespace System.Data.OleDb
             SelectCommand = selectCommand;
         }
 
-        public OleDbDataAdapter(string selectCommandText, OleDbConnection selectConnection)
-        {
-            SelectCommand = new OleDbCommand(selectCommandText, selectConnection);
-        }
-
         public new OleDbCommand SelectCommand
         {
             get { return (OleDbCommand)base.SelectCommand; }

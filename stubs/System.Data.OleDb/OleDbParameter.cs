@@ -26,27 +26,6 @@ namespace System.Data.OleDb
             Value = value;
         }
 
-        public OleDbParameter(string name, OleDbType dataType)
-            : this()
-        {
-            ParameterName = name;
-            OleDbType = dataType;
-        }
-
-        public OleDbParameter(string name, OleDbType dataType, int size)
-            : this(name, dataType)
-        {
-            Size = size;
-        }
-
-        public OleDbParameter(string name, OleDbType dataType, int size, string srcColumn)
-            : this(name, dataType, size)
-        {
-            SourceColumn = srcColumn;
-        }
-
-        public OleDbType OleDbType { get; set; }
-
         public override DbType DbType { get; set; }
 
         public override ParameterDirection Direction { get; set; }

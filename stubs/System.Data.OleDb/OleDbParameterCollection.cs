@@ -27,18 +27,6 @@ namespace System.Data.OleDb
             get { return ((ICollection)items).SyncRoot; }
         }
 
-        public new OleDbParameter this[int index]
-        {
-            get { return items[index]; }
-            set { items[index] = value; }
-        }
-
-        public new OleDbParameter this[string parameterName]
-        {
-            get { return items[Find(parameterName)]; }
-            set { items[Find(parameterName)] = value; }
-        }
-
         public OleDbParameter Add(OleDbParameter value)
         {
             items.Add(value);
