@@ -1,5 +1,5 @@
 // Stands in for the Jet OLE DB provider's OleDbDataAdapter, on SQLite: Fill and Update are the
-// ones of DbDataAdapter, run through the OleDbCommands below.
+// ones of DbDataAdapter, run through the OleDbCommands it is given.
 using System.Data.Common;
 
 namespace System.Data.OleDb
@@ -16,30 +16,6 @@ namespace System.Data.OleDb
         public OleDbDataAdapter(OleDbCommand selectCommand)
         {
             SelectCommand = selectCommand;
-        }
-
-        public new OleDbCommand SelectCommand
-        {
-            get { return (OleDbCommand)base.SelectCommand; }
-            set { base.SelectCommand = value; }
-        }
-
-        public new OleDbCommand InsertCommand
-        {
-            get { return (OleDbCommand)base.InsertCommand; }
-            set { base.InsertCommand = value; }
-        }
-
-        public new OleDbCommand UpdateCommand
-        {
-            get { return (OleDbCommand)base.UpdateCommand; }
-            set { base.UpdateCommand = value; }
-        }
-
-        public new OleDbCommand DeleteCommand
-        {
-            get { return (OleDbCommand)base.DeleteCommand; }
-            set { base.DeleteCommand = value; }
         }
     }
 }
