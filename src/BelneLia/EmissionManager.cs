@@ -249,7 +249,7 @@ namespace BelneLia
                         kEmissionTemperatureUOM = new Key();
                         kEmissionTemperatureUOM.GroupTypeID = 200026;
                         kEmissionTemperatureUOM.DataElementTypeID = 100358;
-                        kEmissionTemperatureUOM.Type = "4";
+                        kEmissionTemperatureUOM.Type = "uom";
                         kMassBalanceClosureComponent = new Key();
                         kMassBalanceClosureComponent.GroupTypeID = 200026;
                         kMassBalanceClosureComponent.DataElementTypeID = 100041;

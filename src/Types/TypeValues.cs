@@ -56,18 +56,13 @@ namespace BelneLia.BatchPlus.Types
         };
 
         /// <summary>
-        /// The code of a type name, any case, or of the code itself written as a digit ("4" is
-        /// uom). Null or empty is 0 (no type).
+        /// The code of a type name, any case. Null or empty is 0 (no type).
         /// </summary>
         internal static int GetTypeCode(string typeName)
         {
             if (string.IsNullOrEmpty(typeName))
             {
                 return 0;
-            }
-            if (typeName.Length == 1 && typeName[0] >= '0' && typeName[0] < (char)('0' + names.Length))
-            {
-                return typeName[0] - '0';
             }
             for (int i = 1; i < names.Length; i++)
             {
