@@ -160,6 +160,19 @@ namespace BackEnd.Tests
             utility.SetValue(10L);
             Assert.Equal("10", dvm.GetDefaultValue(flow, dop, db.Paths));
             Assert.Equal("kg/h", dvm.GetDefaultValue(flowUnit, dop, db.Paths));
+
+            // Without a secondary preference, a gas utility keeps the primary value and its unit.
+            db = NewProject("INSERT INTO [PREFER-OperationDefaults] VALUES (102, 10, 'kg/h');", "");
+            TestDb.Run(db.Paths.FullPathMaterial,
+                "INSERT INTO ActualMaterialCommon VALUES (5, 'Steam', 1, 'Gas');" +
+                "INSERT INTO Utility VALUES (9, 'Steam', 150, 'C', 5);");
+            dop = new DataOperation(42, 7, 1, db.Paths);
+            dop.AddDataElement(new Key("long", 42, 0, 200612, 100660)).SetValue(9L);
+            flow = dop.AddDataElement(new Key("double", 42, 0, 200612, 100659));
+            flowUnit = dop.AddUnitElement(flow, "FlowRateList");
+            dvm = DefaultValuesManager.GetDefaultValuesManager(db.Paths);
+            Assert.Equal("10", dvm.GetDefaultValue(flow, dop, db.Paths));
+            Assert.Equal("kg/h", dvm.GetDefaultValue(flowUnit, dop, db.Paths));
         }
 
         [Fact]

@@ -135,8 +135,9 @@ namespace BackEnd.Tests
         public void PhasesWithCellsMapCellMaterialsToTheirPhase()
         {
             var db = new TestDb();
-            TestDb.Run(db.Paths.FullPathMaterial, "INSERT INTO ActualMaterialCommon VALUES (7, 'Organic', 3, NULL), (8, 'Unused', 3, NULL);");
-            TestDb.Run(db.Paths.FullPathStepDatabase, "INSERT INTO CellType VALUES (7, 'Liquid2');");
+            // A phase material named Gas keeps the fixed Gas cell.
+            TestDb.Run(db.Paths.FullPathMaterial, "INSERT INTO ActualMaterialCommon VALUES (7, 'Organic', 3, NULL), (8, 'Unused', 3, NULL), (9, 'Gas', 3, NULL);");
+            TestDb.Run(db.Paths.FullPathStepDatabase, "INSERT INTO CellType VALUES (7, 'Liquid2'), (9, 'Vapor');");
 
             DataSet ds = Manager(db).GetList("InternalID:PhaseWCellListData", null);
 

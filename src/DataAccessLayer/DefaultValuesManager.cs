@@ -300,11 +300,14 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                      {
                          flowrate = dv.UOM;
 
+                         // As with the value, the secondary UOM replaces the primary for gas only
+                         // when one exists.
                          if (bIsGasUtility)
                          {
-                             // Unlike the value, the secondary UOM is used for gas even when it is
-                             // null.
-                             flowrate = dv.SecondaryUOM;
+                             if (dv.SecondaryUOM != null)
+                             {
+                                 flowrate = dv.SecondaryUOM;
+                             }
                          }
                      }
                  }

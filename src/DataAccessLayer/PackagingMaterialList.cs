@@ -115,8 +115,8 @@ namespace BelneLia.BatchPlus.DataAccessLayer
 			string strOperatingInstructionsDatabase,strStepDatabase;
             object objOperatingInstructions_Template_Path = "";
 		    object objOperatingInstructions_Template_Name = "";
-            // These casts run on the initial empty strings, so both are always null and the
-            // template lookup below always runs, even when the step row holds DBNull.
+            // Set again once the step row is read: the template lookup below runs only when
+            // neither the path nor the name is DBNull.
             DBNull operatingInstructionsTemplatePath = objOperatingInstructions_Template_Path as DBNull;
             DBNull operatingInstructionsTemplateName = objOperatingInstructions_Template_Name as DBNull;
             int iOITID = 0;
@@ -153,6 +153,8 @@ namespace BelneLia.BatchPlus.DataAccessLayer
 			}
 			drSelect.Close();
 			conStepData.Close();
+			operatingInstructionsTemplatePath = objOperatingInstructions_Template_Path as DBNull;
+			operatingInstructionsTemplateName = objOperatingInstructions_Template_Name as DBNull;
 			if(operatingInstructionsTemplatePath==null && operatingInstructionsTemplateName==null)
 			{
 				OleDbConnection conOperatingInstructionsDatabase= new OleDbConnection();
@@ -171,8 +173,6 @@ namespace BelneLia.BatchPlus.DataAccessLayer
 					string strOperatingInstructions_Template_Name = 
 					drSelectFromOIDB.GetString(OperatingInstructionsTemplateNameColumnPos);
                     int oitID = drSelectFromOIDB.GetInt32(OperatingInstructionsTemplateIDColumnPos);
-					// A DBNull from the step row turns into an empty string here, so it only
-					// matches a template whose path and name are both empty.
 					if(strOperatingInstructions_Template_Path == objOperatingInstructions_Template_Path.ToString() && 
 						strOperatingInstructions_Template_Name == objOperatingInstructions_Template_Name.ToString())
 					{
@@ -434,9 +434,9 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                 }
             }
             //hard code Gas cell, Liquid1 cell and Solid cell mapping to 3 phases. Can not change even if the user changes the phase name.
-            sdPhaseWCell.Add("Gas", "Gas");
-            sdPhaseWCell.Add("Liquid", "Liquid1");
-            sdPhaseWCell.Add("Solid", "Solid");
+            sdPhaseWCell["Gas"] = "Gas";
+            sdPhaseWCell["Liquid"] = "Liquid1";
+            sdPhaseWCell["Solid"] = "Solid";
         }
 
         public SortedDictionary<string, string> PhaseWithCellList

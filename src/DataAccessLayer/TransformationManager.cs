@@ -67,7 +67,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
         public void Add(TransformationSet tsAdding)
         {
             // add to source key search list
-            sdTransformationSetsByDatabaseID.Add(tsAdding.DatabaseIDKey.EncodedKey, tsAdding);
+            sdTransformationSetsByDatabaseID.Add(tsAdding.DatabaseIDKey.EncodedKeySegmentType, tsAdding);
 
             // add to UIID key search list
             foreach (Transformation t in tsAdding.Transformations)
@@ -235,8 +235,9 @@ namespace BelneLia.BatchPlus.DataAccessLayer
         {
             TransformationSet ts = null;
 
-            ts = new TransformationSet(1, 0, 200003, 100407, 0, new Key(0, 1, 0, 200003, 100408), false);
+            ts = new TransformationSet(1, 200003, 0, 100407, 0, new Key(0, 1, 0, 200003, 100408), false);
             ts.Add(new Transformation(new Key(0, 1, 0, 200003, 100815), 0, null));
+            Add(ts);
 
 
             // String-selected set: the selection field's text picks one of two model fields. Each
@@ -844,7 +845,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
             ts.Add(new Transformation(new Key(1, 17, 0, 200056, 100944), 93, null));
             Add(ts);
 
-            ts = new TransformationSet(14, 200056, 0, 100113, 1, new Key(2, 17, 0, 200509, 100107), false);
+            ts = new TransformationSet(14, 200056, 0, 100113, 1, new Key(2, 14, 0, 200509, 100107), false);
             ts.Add(new Transformation(new Key(1, 14, 0, 200056, 100943), 98, null));
             ts.Add(new Transformation(new Key(1, 14, 0, 200056, 100944), 97, null));
             Add(ts);
