@@ -789,10 +789,8 @@ namespace BelneLia.BatchPlus.Operations.DynamicListManager
                         }
                     }
                 }
-                // The width is kept only if none is stored yet. The equipment dialog refresh
-                // removes it before calling here.
-                if (!dyListWidths.ContainsKey(dt.TableName))
-                    dyListWidths.Add(dt.TableName, nWidth);
+                // The list is rebuilt on every call, so its width is measured anew each time.
+                dyListWidths[dt.TableName] = nWidth;
 
             }
             return dsDynamicLists;
