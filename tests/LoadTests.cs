@@ -339,6 +339,32 @@ namespace BackEnd.Tests
         }
 
         [Fact]
+        public void AnAmountBasisLayerWithoutAmountsIsSkippedForEachOfItsRows()
+        {
+            // Layer L1 has a layer amount (amount basis) and two materials but no material amounts.
+            var db = new TestDb();
+            TestDb.Run(db.Paths.FullPathStepDatabase,
+                "INSERT INTO Step (StepID, InputUOMSetID) VALUES (1, 1);" +
+                "INSERT INTO Operation (OperationID, OperationTypeID) VALUES (9, 90);" +
+                "INSERT INTO TblGroupData VALUES (1, 9, 200096, NULL, 500), (2, 9, 200155, NULL, NULL);" +
+                "INSERT INTO TblFieldData (FieldID, GroupID, FieldTypeID, SubGroupIndex, LongValue, DoubleValue, StringValue, UOM) VALUES " +
+                "(1, 1, 100043, NULL, NULL, NULL, 'L1', NULL), (2, 1, 100004, NULL, NULL, 4, NULL, 'kg'), (3, 1, 100041, 1, 5, NULL, NULL, NULL)," +
+                "(4, 1, 100041, 2, 7, NULL, NULL, NULL), (5, 2, 100099, NULL, NULL, NULL, 'done', NULL);");
+            TestDb.Run(db.Paths.FullPathProject, "INSERT INTO [PREFER-UnitsOfMeasureSet] VALUES (1);");
+            var dop = new DataOperation(90, 9, 1, db.Paths);
+            DataElement basis = dop.AddColumnElement(new Key("string", 90, 0, 200096, 100788), null);
+            dop.AddColumnElement(new Key("string", 90, 0, 200096, 100789), basis);
+            DataElement component = dop.AddPageController(new Key("long", 90, 0, 200096, 100926), 10);
+            dop.AddPagedElement(new Key("double", 90, 0, 200096, 100990), component, true);
+            DataElement last = dop.AddDataElement(new Key("string", 90, 0, 200155, 100937));
+
+            OperationsDataManager.GetOperationsDataManagerSingleton().LoadDataValues(dop, db.Paths);
+
+            Assert.Equal(0, component.PageManager.PageCount);
+            Assert.Equal("done", last.Value);
+        }
+
+        [Fact]
         public void EmissionGroupsLoadAsOnePagePerEquipment()
         {
             // Each equipment of the emission control group (200026) has a group of its own; pages go

@@ -684,10 +684,9 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                                         }
                                         else
                                         {
-                                            // Add throws on a duplicate key, so a second row for a
-                                            // layer already recorded in sdlayerdatachecklist
-                                            // raises ArgumentException here.
-                                            sdlayerdatachecklist.Add(pageIndex, false);
+                                            // Every row of such a layer is skipped; the indexer
+                                            // lets a later row of the same layer record it again.
+                                            sdlayerdatachecklist[pageIndex] = false;
                                             continue;
                                         }
                                     }
