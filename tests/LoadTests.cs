@@ -365,6 +365,23 @@ namespace BackEnd.Tests
         }
 
         [Fact]
+        public void ABlendMaterialGroupWithoutFieldRowsLoads()
+        {
+            var db = new TestDb();
+            TestDb.Run(db.Paths.FullPathStepDatabase,
+                "INSERT INTO Step (StepID, InputUOMSetID) VALUES (1, 1);" +
+                "INSERT INTO Operation (OperationID, OperationTypeID) VALUES (3, 10);" +
+                "INSERT INTO TblGroupData VALUES (1, 3, 200001, NULL, NULL), (2, 3, 200003, NULL, NULL);" +
+                "INSERT INTO TblFieldData (FieldID, GroupID, FieldTypeID, DoubleValue) VALUES (1, 2, 100101, 2.5);");
+            var dop = new DataOperation(10, 3, 1, db.Paths);
+            DataElement temp = dop.AddDataElement(new Key("double", 10, 0, 200003, 100101));
+
+            OperationsDataManager.GetOperationsDataManagerSingleton().LoadDataValues(dop, db.Paths);
+
+            Assert.Equal(2.5, temp.GetValueDouble());
+        }
+
+        [Fact]
         public void EmissionGroupsLoadAsOnePagePerEquipment()
         {
             // Each equipment of the emission control group (200026) has a group of its own; pages go

@@ -159,7 +159,8 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                             }
                         }
                         // Both lists are created at the first field row. A group with no field
-                        // rows reaches this point with null lists and throws here.
+                        // rows leaves them null and gets no entry, as in the feed branch above.
+                        if (SortedSolidISGIndex == null) continue;
                         SortedSolidISGIndex.Sort();
                         SortedLiquidISGIndex.Sort();
 
