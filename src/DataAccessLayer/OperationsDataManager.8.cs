@@ -584,12 +584,15 @@ namespace BelneLia.BatchPlus.DataAccessLayer
 
                         foreach (DataElement d in deSourcePageController.PageManager.ManagedElements)
                         {
-                            // kValueDo is not reset for each element. An element with an ID at or
-                            // below 100700 keeps the database key of the previous element that had
-                            // one.
+                            // Only elements with an ID above 100700 can have a database key; any
+                            // other element gets none, so it is never saved as a value pair.
                             if (d.DataElementID > 100700)
                             {
                                 kValueDo = tm.GetDatabaseID(d.Key);
+                            }
+                            else
+                            {
+                                kValueDo = null;
                             }
 
                             d.PageManager.PageIndex = i;
