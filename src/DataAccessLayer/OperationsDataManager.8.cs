@@ -25,9 +25,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
             }
             else if (deSource.Type == TypeValues.Long)
             {
-                // The text is parsed as a 32-bit integer and then widened, so a value outside the
-                // Int32 range throws OverflowException even though the target is Int64.
-                Int64 param = Convert.ToInt32(strDefaultValue);
+                Int64 param = Convert.ToInt64(strDefaultValue);
                 deSource.SetValue(param);
             }
             else if (deSource.Type == TypeValues.String)
