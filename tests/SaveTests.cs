@@ -202,6 +202,15 @@ namespace BackEnd.Tests
             Assert.Equal(2, Scalar(db, "SELECT COUNT(*) FROM TblGroupData WHERE OperationID = 9 AND GroupIndex IN (300026, 300027)"));
         }
         [Fact]
+        public void AWriteThatFailsAgainOnItsRetryReportsFailure()
+        {
+            var db = LoadTests.StepWithOperation();
+            TestDb.Run(db.Paths.FullPathStepDatabase,
+                "CREATE TRIGGER NoFields BEFORE INSERT ON TblFieldData BEGIN SELECT RAISE(ABORT, 'disk full'); END;");
+
+            Assert.False(OperationsDataManager.GetOperationsDataManagerSingleton().SaveDataValues(Entered(db).Dop, db.Paths));
+        }
+        [Fact]
         public void ALoadedOperationSavesBackUnchanged()
         {
             var db = LoadTests.StepWithOperation();

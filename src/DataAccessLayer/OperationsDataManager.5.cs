@@ -1304,11 +1304,10 @@ namespace BelneLia.BatchPlus.DataAccessLayer
             // One retry at most. The first failed write bumps the counter to 1 and calls this
             // method again, which clears the operation's rows and rebuilds them from the same
             // data. A second failure brings it to 2, and the method then returns false without
-            // trying again. The recursive call's result is not used, so this call still returns
-            // the value it had before the retry.
+            // trying again. This call returns the result of the retry.
             if ( nPreviouslySaved < 2 )
             {
-               SaveDataValues( dop, abpdpnl );
+               tmpreturnvalue = SaveDataValues( dop, abpdpnl );
             }
             else
             {
