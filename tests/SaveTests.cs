@@ -202,6 +202,19 @@ namespace BackEnd.Tests
             Assert.Equal(2, Scalar(db, "SELECT COUNT(*) FROM TblGroupData WHERE OperationID = 9 AND GroupIndex IN (300026, 300027)"));
         }
         [Fact]
+        public void ACommentWhoseTypeHoldsNoValueSaves()
+        {
+            var db = LoadTests.StepWithOperation();
+            LoadTests.Charge op = Entered(db);
+            op.CommentGrid.Add();
+            op.Comment.RowIndex = 2;
+            UserValue(op.Comment, "stir");
+
+            Assert.True(OperationsDataManager.GetOperationsDataManagerSingleton().SaveDataValues(op.Dop, db.Paths));
+
+            Assert.Equal(2, Scalar(db, "SELECT COUNT(*) FROM TblFieldData WHERE FieldTypeID = 100313"));
+        }
+        [Fact]
         public void AWriteThatFailsAgainOnItsRetryReportsFailure()
         {
             var db = LoadTests.StepWithOperation();

@@ -227,8 +227,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                 rGroupSource.GroupIndex = deMain.DataGroup.GroupIndex;
 
               // The sequence number is taken from associated element 100314 on the same row. If it
-              // is absent, the row keeps its default SequenceNumber. A null value from GetValueLong
-              // also compares unequal to -1, and then .Value throws.
+              // is absent or holds no value, the row keeps its default SequenceNumber.
               long? sequenceNumber = new long?(-1);
               foreach (DataElement de in deMain.AssociatedElements) {
                 if (de.DataElementID == 100314) {
@@ -237,7 +236,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                   break;
                   }
                 }
-              if (sequenceNumber != -1)
+              if (sequenceNumber != null && sequenceNumber != -1)
                 rGroupSource.SequenceNumber = (int)sequenceNumber.Value;
               }
             // Compress Comments data
