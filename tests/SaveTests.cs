@@ -202,6 +202,20 @@ namespace BackEnd.Tests
             Assert.Equal(2, Scalar(db, "SELECT COUNT(*) FROM TblGroupData WHERE OperationID = 9 AND GroupIndex IN (300026, 300027)"));
         }
         [Fact]
+        public void AnUncheckedCheckBoxSavedUnderItsKeyStoresNoValue()
+        {
+            var db = LoadTests.StepWithOperation();
+            TestDb.Run(db.Paths.FullPathStepDatabase, "INSERT INTO Operation (OperationID, OperationTypeID) VALUES (9, 74);");
+            var dop = new DataOperation(74, 9, 1, db.Paths);
+            UserValue(dop.AddDataElement(new Key("string", 74, 0, 200108, 100500)), "{CheckBoxFalse}");
+            UserValue(dop.AddDataElement(new Key("string", 74, 0, 200108, 100501)), "{CheckBoxTrue}");
+
+            Assert.True(OperationsDataManager.GetOperationsDataManagerSingleton().SaveDataValues(dop, db.Paths));
+
+            Assert.Equal(1, Scalar(db, "SELECT COUNT(*) FROM TblFieldData"));
+            Assert.Equal(100501, Scalar(db, "SELECT FieldTypeID FROM TblFieldData"));
+        }
+        [Fact]
         public void ACommentWhoseTypeHoldsNoValueSaves()
         {
             var db = LoadTests.StepWithOperation();

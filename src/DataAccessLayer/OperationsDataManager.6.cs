@@ -976,12 +976,12 @@ namespace BelneLia.BatchPlus.DataAccessLayer
             {
                 if (deSource.AllPredicatesSelected)
                 {
-                    // There is no else here, so after Delete the switch still runs and writes to
-                    // and adds the deleted row.
+                    // An unchecked checkbox marker drops the row so no value is stored.
                     if (deSource.Value == "{CheckBoxFalse}")
                     {
                         deSource.IsProcessed = true;
                         rFieldSource.Delete();
+                        return;
                     }
                     switch (deSource.Type)
                     {
