@@ -97,8 +97,8 @@ namespace BelneLia.BatchPlus.DataAccessLayer
             // Field and range rows are written before group rows so that the child rows of a
             // deleted group leave the database before the group row itself.
             fieldTableAdapter.Update( ds.TblFieldData );
-            groupTableAdapter.Update( ds.TblGroupData );
             rangeTableAdapter.Update( ds.TblRangeData );
+            groupTableAdapter.Update( ds.TblGroupData );
             this.conditionalLogicTblAdapter.Update( ds.OperationConditionalLogicParameter );
          }
 
