@@ -849,9 +849,9 @@ namespace BelneLia.BatchPlus.DataAccessLayer
             //Mix pure solid and solution different groups together if it isn't different we need to arrat table2.
             if (lstoneGroup.Count > 0)
             {
-                // Every element in the list is looked at, not only the GroupIndex 0 ones.
-                // IsProcessed keeps one from being written twice.
-                foreach (DataElement deTgt in lstde)
+                // Only the GroupIndex 0 elements go into this group; IsProcessed keeps one from
+                // being written twice.
+                foreach (DataElement deTgt in lstoneGroup)
                 {
                     if (!deTgt.IsProcessed)
                     {
@@ -897,6 +897,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                 if (rGroupData != null)
                 {
                     ds.TblGroupData.AddTblGroupDataRow(rGroupData);
+                    rGroupData = null;
                 }
             }
 
