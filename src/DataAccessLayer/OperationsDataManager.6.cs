@@ -343,8 +343,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                         // there are more layer-amount rows than manager rows.
                         if (deLayerAmt.Count > deSequenceManager.Count)
                         {
-                            // SortedList.Add throws on a duplicate key, so a layer name that
-                            // repeats in deLayerAmt makes this throw.
+                            // A layer name that repeats in deLayerAmt is entered once.
                             SortedList<string, bool> bNames = new SortedList<string, bool>();
                             int indx = 0;
                             for (int j = 0; j < deLayerAmt.Count; j++)
@@ -355,7 +354,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                                     deSequenceManager.RowIndex = k;
                                     if (deLayerAmt.Value == deSequenceManager.Value)
                                     {
-                                        bNames.Add(deLayerAmt.Value, true);
+                                        bNames[deLayerAmt.Value] = true;
                                         break;
                                     }
                                 }
