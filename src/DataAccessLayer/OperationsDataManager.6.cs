@@ -343,9 +343,9 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                         // there are more layer-amount rows than manager rows.
                         if (deLayerAmt.Count > deSequenceManager.Count)
                         {
-                            // A layer name that repeats in deLayerAmt is entered once.
-                            SortedList<string, bool> bNames = new SortedList<string, bool>();
-                            int indx = 0;
+                            // Each layer name maps to -1 when a manager row has it, and otherwise
+                            // to the first deLayerAmt row that holds it.
+                            SortedList<string, int> bNames = new SortedList<string, int>();
                             for (int j = 0; j < deLayerAmt.Count; j++)
                             {
                                 deLayerAmt.RowIndex = j;
@@ -354,22 +354,18 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                                     deSequenceManager.RowIndex = k;
                                     if (deLayerAmt.Value == deSequenceManager.Value)
                                     {
-                                        bNames[deLayerAmt.Value] = true;
+                                        bNames[deLayerAmt.Value] = -1;
                                         break;
                                     }
                                 }
-                                // indx is left at the last unmatched row. If several names are
-                                // unmatched, each extra group row below is built from that same
-                                // row.
                                 if (!bNames.ContainsKey(deLayerAmt.Value))
                                 {
-                                    bNames.Add(deLayerAmt.Value, false);
-                                    indx = j;
+                                    bNames.Add(deLayerAmt.Value, j);
                                 }
                             }
-                            foreach (KeyValuePair<string, bool> entry in bNames)
+                            foreach (KeyValuePair<string, int> entry in bNames)
                             {
-                                if (!entry.Value)
+                                if (entry.Value >= 0)
                                 {
                                     // we have Layer found in Material Group that were not associated with the Layer Group
                                     // We have to perform a trick to create a new sequence number in the Group Data table
@@ -388,7 +384,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                                     // own type ID.
                                     Key k = new Key(3, dop.OperationID, 0,
                                         200096, 100043);
-                                    deLayerAmt.RowIndex = indx;    // reset the RowIndex back to the index corresponding to the layer name in question
+                                    deLayerAmt.RowIndex = entry.Value;    // reset the RowIndex back to the index corresponding to the layer name in question
                                     ProcessDataElementValue(deLayerAmt, rFieldSource, dop, ds, k);
                                     // create a new row with the rest of the other Data Elements
                                     rFieldSource = ds.TblFieldData.NewTblFieldDataRow();
@@ -396,7 +392,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                                     DataElement deAmtVolBasis = dop.DataElements[new Key(3,
                                         dop.OperationID, 0, 200096,
                                         100409).EncodedKeySegmentType];
-                                    deAmtVolBasis.RowIndex = indx;     // reset the RowIndex back to the index corresponding to the layer name in question
+                                    deAmtVolBasis.RowIndex = entry.Value;     // reset the RowIndex back to the index corresponding to the layer name in question
                                     // The basis field is only written when it has a value and has
                                     // not been handled yet. If it is skipped, rFieldSource is
                                     // never added.
@@ -407,6 +403,8 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                                             ProcessDataElementValue(deAmtVolBasis, rFieldSource, dop, ds, tm, null);
                                         }
                                     }
+                                    ds.TblGroupData.AddTblGroupDataRow(rGroupSource);
+                                    rGroupSource = null;
                                 }
                             }
                         }
