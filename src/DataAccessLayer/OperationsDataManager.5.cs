@@ -18,8 +18,8 @@ namespace BelneLia.BatchPlus.DataAccessLayer
       /// <summary>
       /// Replaces all stored data for one operation in the step database: deletes its groups,
       /// fields, ranges and conditional timing rows, rebuilds them from the data elements, and
-      /// writes them back. Returns false if the first write fails, or if the final write fails
-      /// again after one retry.
+      /// writes them back. Returns false if the first write fails, if the operation row cannot be
+      /// written, or if the final write fails again after one retry.
       /// </summary>
       public Boolean SaveDataValues( ABPDTypes.DataOperation dop, Configuration.ABPDProjectNamesLocations abpdpnl )
       {
@@ -1260,10 +1260,13 @@ namespace BelneLia.BatchPlus.DataAccessLayer
          {
             operationTableAdapter.Update( ds.Operation );
          }
-         catch ( System.Exception )
+         catch ( System.Exception operationExc )
          {
-            // Fallback when the operation adapter fails: only ModelTypeID is written, through a
-            // direct OLE DB command, so RecipeText changes made above are not saved on this path.
+            // Fallback when the operation adapter fails: the error is reported and the method
+            // returns false, and only ModelTypeID is written, through a direct OLE DB command, so
+            // RecipeText changes made above are not saved on this path.
+            ErrorReporter.ReportError( "Operation Data Manager", ErrorLevel.Error, operationExc.Message, false, true, true );
+            tmpreturnvalue = false;
             // OLE DB binds parameters by position, so the two AddWithValue calls must stay in the
             // order of the question marks. An exception here is not caught by this method.
             OleDbConnection connStepDB = new OleDbConnection();
