@@ -202,6 +202,42 @@ namespace BackEnd.Tests
             Assert.Equal(2, Scalar(db, "SELECT COUNT(*) FROM TblGroupData WHERE OperationID = 9 AND GroupIndex IN (300026, 300027)"));
         }
         [Fact]
+        public void AnUncheckedCheckBoxSavedUnderItsKeyStoresNoValue()
+        {
+            var db = LoadTests.StepWithOperation();
+            TestDb.Run(db.Paths.FullPathStepDatabase, "INSERT INTO Operation (OperationID, OperationTypeID) VALUES (9, 74);");
+            var dop = new DataOperation(74, 9, 1, db.Paths);
+            UserValue(dop.AddDataElement(new Key("string", 74, 0, 200108, 100500)), "{CheckBoxFalse}");
+            UserValue(dop.AddDataElement(new Key("string", 74, 0, 200108, 100501)), "{CheckBoxTrue}");
+
+            Assert.True(OperationsDataManager.GetOperationsDataManagerSingleton().SaveDataValues(dop, db.Paths));
+
+            Assert.Equal(1, Scalar(db, "SELECT COUNT(*) FROM TblFieldData"));
+            Assert.Equal(100501, Scalar(db, "SELECT FieldTypeID FROM TblFieldData"));
+        }
+        [Fact]
+        public void ACommentWhoseTypeHoldsNoValueSaves()
+        {
+            var db = LoadTests.StepWithOperation();
+            LoadTests.Charge op = Entered(db);
+            op.CommentGrid.Add();
+            op.Comment.RowIndex = 2;
+            UserValue(op.Comment, "stir");
+
+            Assert.True(OperationsDataManager.GetOperationsDataManagerSingleton().SaveDataValues(op.Dop, db.Paths));
+
+            Assert.Equal(2, Scalar(db, "SELECT COUNT(*) FROM TblFieldData WHERE FieldTypeID = 100313"));
+        }
+        [Fact]
+        public void AWriteThatFailsAgainOnItsRetryReportsFailure()
+        {
+            var db = LoadTests.StepWithOperation();
+            TestDb.Run(db.Paths.FullPathStepDatabase,
+                "CREATE TRIGGER NoFields BEFORE INSERT ON TblFieldData BEGIN SELECT RAISE(ABORT, 'disk full'); END;");
+
+            Assert.False(OperationsDataManager.GetOperationsDataManagerSingleton().SaveDataValues(Entered(db).Dop, db.Paths));
+        }
+        [Fact]
         public void ALoadedOperationSavesBackUnchanged()
         {
             var db = LoadTests.StepWithOperation();

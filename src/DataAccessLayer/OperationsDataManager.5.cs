@@ -18,8 +18,8 @@ namespace BelneLia.BatchPlus.DataAccessLayer
       /// <summary>
       /// Replaces all stored data for one operation in the step database: deletes its groups,
       /// fields, ranges and conditional timing rows, rebuilds them from the data elements, and
-      /// writes them back. Returns false if the first write fails, or if the final write fails
-      /// again after one retry.
+      /// writes them back. Returns false if the first write fails, if the operation row cannot be
+      /// written, or if the final write fails again after one retry.
       /// </summary>
       public Boolean SaveDataValues( ABPDTypes.DataOperation dop, Configuration.ABPDProjectNamesLocations abpdpnl )
       {
@@ -97,8 +97,8 @@ namespace BelneLia.BatchPlus.DataAccessLayer
             // Field and range rows are written before group rows so that the child rows of a
             // deleted group leave the database before the group row itself.
             fieldTableAdapter.Update( ds.TblFieldData );
-            groupTableAdapter.Update( ds.TblGroupData );
             rangeTableAdapter.Update( ds.TblRangeData );
+            groupTableAdapter.Update( ds.TblGroupData );
             this.conditionalLogicTblAdapter.Update( ds.OperationConditionalLogicParameter );
          }
 
@@ -1260,10 +1260,13 @@ namespace BelneLia.BatchPlus.DataAccessLayer
          {
             operationTableAdapter.Update( ds.Operation );
          }
-         catch ( System.Exception )
+         catch ( System.Exception operationExc )
          {
-            // Fallback when the operation adapter fails: only ModelTypeID is written, through a
-            // direct OLE DB command, so RecipeText changes made above are not saved on this path.
+            // Fallback when the operation adapter fails: the error is reported and the method
+            // returns false, and only ModelTypeID is written, through a direct OLE DB command, so
+            // RecipeText changes made above are not saved on this path.
+            ErrorReporter.ReportError( "Operation Data Manager", ErrorLevel.Error, operationExc.Message, false, true, true );
+            tmpreturnvalue = false;
             // OLE DB binds parameters by position, so the two AddWithValue calls must stay in the
             // order of the question marks. An exception here is not caught by this method.
             OleDbConnection connStepDB = new OleDbConnection();
@@ -1304,11 +1307,10 @@ namespace BelneLia.BatchPlus.DataAccessLayer
             // One retry at most. The first failed write bumps the counter to 1 and calls this
             // method again, which clears the operation's rows and rebuilds them from the same
             // data. A second failure brings it to 2, and the method then returns false without
-            // trying again. The recursive call's result is not used, so this call still returns
-            // the value it had before the retry.
+            // trying again. This call returns the result of the retry.
             if ( nPreviouslySaved < 2 )
             {
-               SaveDataValues( dop, abpdpnl );
+               tmpreturnvalue = SaveDataValues( dop, abpdpnl );
             }
             else
             {
