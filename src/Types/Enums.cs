@@ -29,7 +29,7 @@ namespace BelneLia.BatchPlus.Types
     public enum ABPDOperationTypeValues
     {
         // The seven operations whose composition grid (200001) rows are placed through the
-        // GroupID/SubGroupIndex row map (OperationsDataManager.2: 78, 47, 10, 20, 21, 81, 24).
+        // GroupID/SubGroupIndex row map (OperationsDataManager.LoadDataValues: 78, 47, 10, 20, 21, 81, 24).
         EquipmentFeed = 78,
         EquipmentStorage = 47,
         ReactorFeed = 24,
@@ -77,7 +77,7 @@ namespace BelneLia.BatchPlus.Types
         BlendAdv = 200157,
         FeedStudy = 200600,
         ProcessLimitAdv = 200601,
-        // Operation 45 groups saved with grid group indexes from 300026 (OperationsDataManager.5).
+        // Operation 45 groups saved with grid group indexes from 300026 (OperationsDataManager.SaveDataValues).
         MultTransferDurInfo = 200009,
         MultipleTransferAdv = 200158
     }
@@ -232,7 +232,7 @@ namespace BelneLia.BatchPlus.Types
     {
         Set = 40,
         LoadTransfer = 41,
-        // OT_Concentrate and OT_Distillation (OperationsDataManager.9).
+        // OT_Concentrate and OT_Distillation (OperationsDataManager.SaveOperationSpecific).
         Concentrate = 14,
         Distill = 17
     }
