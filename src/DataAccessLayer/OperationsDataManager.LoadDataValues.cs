@@ -41,7 +41,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
             SortedList<int, bool> sdlayerdatachecklist = new SortedList<int, bool>();
             SortedDictionary<int, SortedDictionary<int, int>> dRowIndex = null;
 
-            String sErrorMessage = "";
+            String sCoatingType = "";
             var lstLayerData = new List<LayerData>();
             bool layerdataloaddone = false;
 
@@ -51,8 +51,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
 
             // The step database is expected to hold at least one Step row; an empty table throws
             // IndexOutOfRangeException.
-            StepDataSet.StepRow sr = ds.Step[0];
-            nStepInputUOMSet = sr.InputUOMSetID;
+            nStepInputUOMSet = ds.Step[0].InputUOMSetID;
             // The UOM set details are loaded before any row is read because the unit defaults
             // below look them up by nStepInputUOMSet.
             uomAdapter.FillByUOMSetID(pds.TblUOMSetDetail, nStepInputUOMSet);
@@ -66,8 +65,8 @@ namespace BelneLia.BatchPlus.DataAccessLayer
             {
                 Key singlekey = new Key();
                 DataElement dataelement = null;
-                Dictionary<int, int> heatingStage = new Dictionary<int, int>();
-                int nHeatingValue = 0;
+                Dictionary<int, int> dyComment = new Dictionary<int, int>();
+                int nCommentIndex = 0;
                 TransformationManager tm = new TransformationManager();
                 DatabaseResponder dbr = this;
                 DefaultValue dfValue = null;
@@ -251,7 +250,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                     // Multiple transfer rows do not end the iteration here; the row is still
                     // routed through the rest of the loop.
                     LoadMultipleTransferValue(dvm, dop, ogfd, singlekey, abpdpnl);
-                    if (LoadCoatValue(dvm, dop, ogfd, singlekey, ref sErrorMessage, abpdpnl)) continue;
+                    if (LoadCoatValue(dvm, dop, ogfd, singlekey, ref sCoatingType, abpdpnl)) continue;
 
 
                     LoadSetState(abpdpnl, dop, ogfd, singlekey, dvm);
@@ -587,11 +586,10 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                                             layerDataElement.IsDefaultValue = false;
                                             layerDataElement.IsUserValue = false;
 
-                                            SortedList<string, double> compValues = layer.Value;
                                             arrayIndex = 0;
                                             // Within a page, components are written to consecutive
                                             // rows starting at 0 in their sorted name order.
-                                            foreach (KeyValuePair<string, double> perLayer in compValues)
+                                            foreach (KeyValuePair<string, double> perLayer in layer.Value)
                                             {
                                                 componentDataElement.RowIndex = arrayIndex;
                                                 componentDataElement.Value = perLayer.Key;
@@ -779,7 +777,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
 
                             if (ogfd.GroupTypeID == 200124)  // Comment type
                             {
-                                LoadCommentsData(dop, ogfd, singlekey, heatingStage, tm, ref nHeatingValue, ref arrayIndex);
+                                LoadCommentsData(dop, ogfd, singlekey, dyComment, tm, ref nCommentIndex, ref arrayIndex);
                                 continue;
                             }
 

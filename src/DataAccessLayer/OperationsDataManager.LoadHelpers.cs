@@ -838,8 +838,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                 if ((sdEmissionGroupPageIndex.Count() > 0))
                 {
                     // The indexer throws when the row's GroupID was not given a page.
-                    EmissionObject eo = sdEmissionGroupPageIndex[dr.GroupID];
-                    deTgt.PageManager.PageIndex = eo.nPageIndex;
+                    deTgt.PageManager.PageIndex = sdEmissionGroupPageIndex[dr.GroupID].nPageIndex;
                 }
                 if (!deTgt.IsColumn) deTgt.RowIndex = 0;
                 else if (!dr.IsSubGroupIndexNull()) deTgt.RowIndex = dr.SubGroupIndex - 1;
@@ -847,9 +846,8 @@ namespace BelneLia.BatchPlus.DataAccessLayer
             }
             else if (sdEmissionGroupPageIndex.Count() > 0)
             {
-                EmissionObject eo = sdEmissionGroupPageIndex[dr.GroupID];
                 // Unpaged elements use the page index as their row.
-                deTgt.RowIndex = eo.nPageIndex;
+                deTgt.RowIndex = sdEmissionGroupPageIndex[dr.GroupID].nPageIndex;
             }
 
 
