@@ -943,19 +943,19 @@ namespace BelneLia.BatchPlus.DataAccessLayer
 
                             if (dataelement != null && dataelement.IsColumn)
                             {
-                                if (ogfd.GroupTypeID == 200001)
+                                if (ogfd.GroupTypeID == (int)ABPDGroupTypeValues.MatID)
                                 {
                                     // For these operations the row index comes from the map built
                                     // from group IDs and subgroup indexes, because the stored
                                     // subgroup index is not the grid row; other operations use
                                     // SubGroupIndex - 1.
-                                    if ((dop.OperationID == 78 ||
-                                    dop.OperationID == 47 ||
-                                    dop.OperationID == 10 ||
-                                    dop.OperationID == 20 ||
-                                    dop.OperationID == 21 ||
-                                    dop.OperationID == 81 ||
-                                    dop.OperationID == 24))
+                                    if ((dop.OperationID == (int)ABPDOperationTypeValues.EquipmentFeed ||
+                                    dop.OperationID == (int)ABPDOperationTypeValues.EquipmentStorage ||
+                                    dop.OperationID == (int)ABPDOperationTypeValues.Blend ||
+                                    dop.OperationID == (int)ABPDOperationTypeValues.CIPWash ||
+                                    dop.OperationID == (int)ABPDOperationTypeValues.DryEquipment ||
+                                    dop.OperationID == (int)ABPDOperationTypeValues.EquipmentDryerPreparation ||
+                                    dop.OperationID == (int)ABPDOperationTypeValues.ReactorFeed))
                                     {
                                         if (dRowIndex != null)
                                         {

@@ -449,12 +449,12 @@ namespace BelneLia.BatchPlus.DataAccessLayer
         private  bool IsManualTransform(Key UIkey)
         {
             bool bManualTransform = false;
-            if (UIkey.EncodedKey == new Key(TypeValues.StringType, 74, 0, 200128, 100999).EncodedKey //Operation Template In DB OperationType->84 for 84.021289832100999-> 74.021289832100999
+            if (UIkey.EncodedKey == new Key(TypeValues.StringType, 74, 0, (int)GroupTypes.PanCoatingLowLimits, (int)DataElementAttributes.CMDRecordNumber).EncodedKey //Operation Template In DB OperationType->84 for 84.021289832100999-> 74.021289832100999
                 || (UIkey.GroupTypeID == (long)ABPDGroupTypeValues.BlendAdv && UIkey.DataElementTypeID == (long)ABPDDataElementTypeValues.SysBldCmpIsPerMassTransform)//12763256
                 || UIkey.EncodedKeySegmentType == 880040008852ul //StorageTankEquipment ID
                 || UIkey.EncodedKeySegmentType == 880040008862ul //StorageTankEquipment ID
                 || UIkey.EncodedKeySegmentType == 771140007991ul //BlendLiqSolidCount
-                || UIkey.EncodedKeySegmentType == new Key(TypeValues.UnitLongType, 85, 0, 200150, 100779).EncodedKeySegmentType //Blend Swap Interval ID & Blend Swap Interval Vol
+                || UIkey.EncodedKeySegmentType == new Key(TypeValues.UnitLongType, 85, 0, (int)ABPDGroupTypeValues.MediumDestructionOutput, (int)ABPDDataElementTypeValues.MediumDestructionOutPercent).EncodedKeySegmentType //Blend Swap Interval ID & Blend Swap Interval Vol
                 || (UIkey.GroupTypeID == (long)ABPDGroupTypeValues.ProcessLimitAdv && UIkey.DataElementTypeID == (long)ABPDDataElementTypeValues.BatchSizeIsUnit)//13812640
                 )
             {

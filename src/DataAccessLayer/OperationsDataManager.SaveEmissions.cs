@@ -324,7 +324,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
     private bool SaveEmissionValue(Key groupKey, List<DataElement> deList, DataOperation dop, TransformationManager tm) {
       bool bIsEmissionValueGroup = false;
       //Check whether this is an Emission Value.
-      if (groupKey.GroupTypeID != 200026)
+      if (groupKey.GroupTypeID != (int)ABPDGroupTypeValues.EmissionControl)
         return bIsEmissionValueGroup;
 
       bIsEmissionValueGroup = true;
@@ -369,10 +369,10 @@ namespace BelneLia.BatchPlus.DataAccessLayer
         {
         switch (de.DataElementID)
           {
-          case 100094:
+          case (int)ABPDDataElementTypeValues.EmissionObjID:
             deVaporList = de;
             break;
-          case 100107:
+          case (int)ABPDDataElementTypeValues.EmissionModelID:
             deUnitList = de;
             break;
           }
@@ -701,8 +701,8 @@ namespace BelneLia.BatchPlus.DataAccessLayer
       int sequenceNumber = 0;
       // Only the Major Equipment List element of the Emission Value group (200026, 100094) is
       // numbered. Any other element gets sequence number 0.
-      if (equipmentElement.Key.GroupTypeID == 200026 &&
-        equipmentElement.Key.DataElementTypeID == 100094) {
+      if (equipmentElement.Key.GroupTypeID == (int)ABPDGroupTypeValues.EmissionControl &&
+        equipmentElement.Key.DataElementTypeID == (int)ABPDDataElementTypeValues.EmissionObjID) {
         sequenceNumber = 1;
         // GetValueLong is nullable, and .Value throws when the element holds no value. The
         // equipment element must hold a selection before numbering.

@@ -118,7 +118,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
         {
             // Only Distillation operations in the Phase Cut or Stop Conditions groups are handled.
             // Otherwise false is returned and the caller continues.
-            if (kg.OperationTypeID == 17)        // OT_Distillation
+            if (kg.OperationTypeID == (int)OperationTypes.Distill)        // OT_Distillation
             {
                 if ((kg.GroupTypeID == 200088)          // Phase Cut.
                     || (kg.GroupTypeID == 200091))      // Stop Conditions
@@ -263,7 +263,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
         {
             // Mirrors the distillation method but for Concentrate operations, with its own key for
             // the relative volatility elements.
-            if (kg.OperationTypeID == 14)        // OT_Concentrate
+            if (kg.OperationTypeID == (int)OperationTypes.Concentrate)        // OT_Concentrate
             {
                 if ((kg.GroupTypeID == 200088)          // Phase Cut.
                     || (kg.GroupTypeID == 200091))      // Stop Conditions
@@ -420,7 +420,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
         /// </summary>
         private bool SaveCompositionGroupWTwoGrids(Key kg, List<DataElement> lstde, DataOperation dop, TransformationManager tm, ref stepDataSet.TblGroupDataRow rGroupData, ref stepDataSet.TblFieldDataRow rFieldData)
         {
-            if (kg.GroupTypeID == 200001)       // Compositon
+            if (kg.GroupTypeID == (int)ABPDGroupTypeValues.MatID)       // Compositon
             {
                 // For any other operation type this returns false, so the caller's usual save path
                 // handles the composition group.
@@ -655,7 +655,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
             foreach (stepDataSet.OperationGroupFieldDataRow dr1 in myDataRow)
             {
                 // The first matching row wins, so later rows with the same field type are ignored.
-                if ((dr1.FieldTypeID == 100107) && (!dr1.IsLongValueNull()))
+                if ((dr1.FieldTypeID == (int)ABPDDataElementTypeValues.EmissionModelID) && (!dr1.IsLongValueNull()))
                 {
                     model = dr1.LongValue;
                     break;
@@ -857,7 +857,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                     {
                         if (deTgt.IsUserValue || deTgt.IsLoadedValue)
                         {
-                            if (deTgt.DataElementID == 100999)
+                            if (deTgt.DataElementID == (int)DataElementAttributes.CMDRecordNumber)
                             {
                                 // For element 100999 the database key is a copy of its own key,
                                 // with DataElementTypeID changed to 100051.
@@ -909,7 +909,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                     {
                         if (deTgt.IsUserValue || deTgt.IsLoadedValue)
                         {
-                            if (deTgt.DataElementID == 100999)
+                            if (deTgt.DataElementID == (int)DataElementAttributes.CMDRecordNumber)
                             {
                                 kTarget = new Key(deTgt.Key.EncodedKeySegmentType);
                                 kTarget.DataElementTypeID = 100051;

@@ -937,7 +937,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                                                      TransformationManager tm, ref StepDataSet.TblGroupDataRow rGroupData,
                                                      ref StepDataSet.TblFieldDataRow rFieldData)
         {
-            if (kg.OperationTypeID == 77 && kg.GroupTypeID == 200114)
+            if (kg.OperationTypeID == 77 && kg.GroupTypeID == (int)ABPDGroupTypeValues.AdvancedBlend)
             {
                 foreach (DataElement d in lstde)
                 {
@@ -969,10 +969,10 @@ namespace BelneLia.BatchPlus.DataAccessLayer
 
                                     // Element 100799 is stored under database field 100234 of this
                                     // group instead of its own key.
-                                    if (ae.DataElementID == 100799)
+                                    if (ae.DataElementID == (int)ABPDDataElementTypeValues.AdvBldComponentCompositionPercent)
                                     {
                                         Key kMaterial = new Key(1, dop.OperationID, 0,
-                                                                kg.GroupTypeID, 100234);
+                                                                kg.GroupTypeID, (int)ABPDDataElementTypeValues.AdvBldComponentComposition);
                                         ProcessDataElementValue(ae, rFieldData, dop, ds, kMaterial);
                                     }
                                     else
@@ -997,11 +997,11 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                                                StepDataSet.TblFieldDataRow rFieldData)
         {
             if (kg.OperationTypeID == 85 &&
-                kg.GroupTypeID == 200150)
+                kg.GroupTypeID == (int)ABPDGroupTypeValues.MediumDestructionOutput)
             {
                 foreach (DataElement d in lstde)
                 {
-                    if (d.DataElementID == 100779)
+                    if (d.DataElementID == (int)ABPDDataElementTypeValues.MediumDestructionOutPercent)
                     {
                         if (d.IsProcessed == false)
                         {
@@ -1020,7 +1020,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                                 rFieldData = ds.TblFieldData.NewTblFieldDataRow();
                                 rFieldData.GroupID = rGroupData.GroupID;
 
-                                Key kMaterial = new Key(3, dop.OperationID, 0, 200150, 100390);
+                                Key kMaterial = new Key(3, dop.OperationID, 0, (int)ABPDGroupTypeValues.MediumDestructionOutput, (int)ABPDDataElementTypeValues.MediumDestructionOutAmount);
                                 ProcessDataElementValue(d, rFieldData, dop, ds, kMaterial);
                             }
                         }
