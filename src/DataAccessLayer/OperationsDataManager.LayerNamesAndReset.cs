@@ -21,13 +21,13 @@ namespace BelneLia.BatchPlus.DataAccessLayer
         ///     part 1) Return null, if there are no all GroupNames which don't have Grid GroupName. - Passed.
         ///     part 2) Return GroupName if there is a GroupName which doesn't have grid GroupName.
         /// </summary>
-        /// <param name="deName1"></param>
+        /// <param name="deLayerName"></param>
         /// <param name="dop"></param>
         /// <returns></returns>
-        private string IsAllLayerNameInGrid(DataElement deName1, DataOperation dop)
+        private string GetLayerNameNotInGrid(DataElement deLayerName, DataOperation dop)
         {
             // Returns null when no row holds a name, or when the stored name is found among
-            // deName1's rows; otherwise returns the stored name that matched no row.
+            // deLayerName's rows; otherwise returns the stored name that matched no row.
             string str = null;
             string strAllNamewithoutGrid = null;
             bool flg = false;
@@ -44,13 +44,13 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                 if (!result_row[0].IsStringValueNull())
                 {
                     strAllNamewithoutGrid = result_row[0].StringValue;
-                    for (int i = 0; i < deName1.Count; i++)
+                    for (int i = 0; i < deLayerName.Count; i++)
                     {
                         // Value reads the current row, so RowIndex must be set before each
                         // comparison; it is left on the matching row, or on the last row when
                         // nothing matches.
-                        deName1.RowIndex = i;
-                        if (deName1.Value == strAllNamewithoutGrid)
+                        deLayerName.RowIndex = i;
+                        if (deLayerName.Value == strAllNamewithoutGrid)
                         {
                             flg = true;
                             break;

@@ -400,7 +400,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                                                         // A non-empty result is written as one extra row
                                                         // after the last layer row, at index
                                                         // lstLayerData.Count.
-                                                        String stemp = IsAllLayerNameInGrid(BasisDe, dop);
+                                                        String stemp = GetLayerNameNotInGrid(BasisDe, dop);
 
                                                         if (!string.IsNullOrEmpty(stemp))
                                                         {
@@ -424,7 +424,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                                                             BasisDe.IsUserValue = false;
                                                             nVirtualGridRowIndex++;
                                                         }
-                                                        String stemp = IsAllLayerNameInGrid(BasisDe, dop);
+                                                        String stemp = GetLayerNameNotInGrid(BasisDe, dop);
 
                                                         if (!string.IsNullOrEmpty(stemp))
                                                         {
@@ -484,7 +484,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                                                             nVirtualGridRowIndex++;
                                                         }
 
-                                                        String stemp = IsAllLayerNameInGrid(BasisDe, dop);
+                                                        String stemp = GetLayerNameNotInGrid(BasisDe, dop);
 
                                                         if (!string.IsNullOrEmpty(stemp))
                                                         {
@@ -508,7 +508,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                                                             BasisDe.IsUserValue = false;
                                                             nVirtualGridRowIndex++;
                                                         }
-                                                        String stemp = IsAllLayerNameInGrid(BasisDe, dop);
+                                                        String stemp = GetLayerNameNotInGrid(BasisDe, dop);
 
                                                         if (!string.IsNullOrEmpty(stemp))
                                                         {

@@ -735,12 +735,12 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                                        // This reads the model type element of operation type 32,
                                        // whatever the current operation is. Model type 89 selects
                                        // the radio-button layout described above.
-                                       long? i = dop.DataElements[kde.EncodedKeySegmentType].GetValueLong();
+                                       long? modelTypeID = dop.DataElements[kde.EncodedKeySegmentType].GetValueLong();
 
                                        // Construction material fields go to subgroup 1 and product
                                        // fields to subgroup 2. All other fields, and all fields
                                        // under other model types, keep the default.
-                                       if ( i == 89 )
+                                       if ( modelTypeID == 89 )
                                        {
                                           if ( q.DataElementID == 100893 ) // Construction Material Cleaning Time
                                           {
@@ -876,7 +876,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                                        // the positions still line up with the column rows. With no
                                        // composition at all the transform gives null: every layer
                                        // name then gets an empty entry.
-                                       List<ABPDTypes.LayerData> tutkal = TransformComponentWiseCompositionToLayerComposition( tDatEs ) ?? new List<ABPDTypes.LayerData>();
+                                       List<ABPDTypes.LayerData> layerCompositions = TransformComponentWiseCompositionToLayerComposition( tDatEs ) ?? new List<ABPDTypes.LayerData>();
                                        ABPDTypes.DataElement de = dop.DataElements[new ABPDTypes.Key( 3, dop.OperationID, 0, 200096, 100788 ).EncodedKeySegmentType];
                                        List<string> deValues = new List<string>();
 
@@ -892,11 +892,11 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                                        {
                                           bool found = false;
 
-                                          foreach ( ABPDTypes.LayerData dex in tutkal )
+                                          foreach ( ABPDTypes.LayerData layer in layerCompositions )
                                           {
-                                             if ( dex.LayerName == layerName )
+                                             if ( layer.LayerName == layerName )
                                              {
-                                                sort.Add( dex );
+                                                sort.Add( layer );
                                                 found = true;
                                                 break;
                                              }

@@ -361,7 +361,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
       }
     private void SaveEquipmentInformation(Key groupKey, List<DataElement> deList, DataOperation dop, TransformationManager tm)
       {
-      DataElement deVaporList = null;  //DataElementID 100094
+      DataElement deEquipmentList = null;  //DataElementID 100094
       DataElement deUnitList = null; //DataElementID 100107
 
       //Find the DataElement for the equipment and unit List
@@ -370,7 +370,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
         switch (de.DataElementID)
           {
           case (int)ABPDDataElementTypeValues.EmissionObjID:
-            deVaporList = de;
+            deEquipmentList = de;
             break;
           case (int)ABPDDataElementTypeValues.EmissionModelID:
             deUnitList = de;
@@ -378,35 +378,35 @@ namespace BelneLia.BatchPlus.DataAccessLayer
           }
         // Stops scanning once both lists are found. If an ID appears twice, the first one found is
         // kept.
-        if (deVaporList != null && deUnitList != null)
+        if (deEquipmentList != null && deUnitList != null)
           break;
         }
 
       // The equipment and unit lists are saved only when both are found, are non-empty and have
       // the same row count. Otherwise nothing is written for the equipment.
-      if (deVaporList == null
-        || deVaporList.Count == 0
+      if (deEquipmentList == null
+        || deEquipmentList.Count == 0
         || deUnitList == null
         || deUnitList.Count == 0
-        || deUnitList.Count != deVaporList.Count)
+        || deUnitList.Count != deEquipmentList.Count)
         return;
 
       //Equipment and Unit lists are Page2 pages and contain multiple rows for a single vapor emission
-      for (int nIdx = 0; nIdx < deVaporList.Count; nIdx++)
+      for (int nIdx = 0; nIdx < deEquipmentList.Count; nIdx++)
         {
         // pageindex corresponds to the row index of the equipment and unit list
-        deVaporList.RowIndex = nIdx;  // Major Equipment List
+        deEquipmentList.RowIndex = nIdx;  // Major Equipment List
 
 
         // Generate Sequence Number to support grouping of data
-        int sequenceNumber = GenerateSequenceNumber(deVaporList);
+        int sequenceNumber = GenerateSequenceNumber(deEquipmentList);
         // Create our TblGroupData record.
         TblGroupDataRow rGroupData = CreateGroupData(dop, groupKey, sequenceNumber);
         TblFieldDataRow rFieldData = ds.TblFieldData.NewTblFieldDataRow();
         rFieldData.GroupID = rGroupData.GroupID;
 
         //Save the the Major equipment data element
-        ProcessDataElementValue(deVaporList, rFieldData, dop, ds, tm, null);
+        ProcessDataElementValue(deEquipmentList, rFieldData, dop, ds, tm, null);
 
         rFieldData = ds.TblFieldData.NewTblFieldDataRow();
         rFieldData.GroupID = rGroupData.GroupID;
@@ -570,9 +570,9 @@ namespace BelneLia.BatchPlus.DataAccessLayer
         if (de.Type != TypeValues.IMAGE) {
           // Every row slot of the selected page is visited, not only the filled ones. Each saved
           // value records its one-based row within the page in SubGroupIndex.
-          for (int nRows = 0; nRows < de.PageManager.PageSize; nRows++) {
+          for (int nRow = 0; nRow < de.PageManager.PageSize; nRow++) {
             Key key = null;
-            de.RowIndex = nRows;
+            de.RowIndex = nRow;
             if (!de.IsProcessed && (de.IsLoadedValue || de.IsUserValue)) {
               if (!String.IsNullOrEmpty(de.Value)) {
                 // When the associated unit of this element holds a "/", the value is saved under a
@@ -589,7 +589,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                   }
                 TblFieldDataRow rFieldData = ds.TblFieldData.NewTblFieldDataRow();
                 rFieldData.GroupID = rGroupData.GroupID;
-                rFieldData.SubGroupIndex = nRows + 1;  //pagenum
+                rFieldData.SubGroupIndex = nRow + 1;  //pagenum
 
                 if (key != null) {
                   this.ProcessDataElementValue(de, rFieldData, dop, ds, key);

@@ -680,34 +680,34 @@ namespace BelneLia.BatchPlus.DataAccessLayer
         {
             // A row outside the mapped range gives 0. Examples: operation 74, row 2 gives 300066;
             // other operations, row 1 gives 300027; row 3 of a non-74 operation gives 0.
-            int nNumber = 0;
+            int nGroupIndex = 0;
             if (nOperationTypeID == 74) /*Source Vault Operation*/
             {
                 switch (nRowIndex)
                 {
                     case 0:
                         {
-                            nNumber = 300064;
+                            nGroupIndex = 300064;
                             break;
                         };
                     case 1:
                         {
-                            nNumber = 300065;
+                            nGroupIndex = 300065;
                             break;
                         };
                     case 2:
                         {
-                            nNumber = 300066;
+                            nGroupIndex = 300066;
                             break;
                         };
                     case 3:
                         {
-                            nNumber = 300067;
+                            nGroupIndex = 300067;
                             break;
                         };
                     case 4:
                         {
-                            nNumber = 300068;
+                            nGroupIndex = 300068;
                             break;
                         };
                     default:
@@ -720,45 +720,45 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                 {
                     case 0:
                         {
-                            nNumber = 300026;
+                            nGroupIndex = 300026;
                             break;
                         };
                     case 1:
                         {
-                            nNumber = 300027;
+                            nGroupIndex = 300027;
                             break;
                         };
                     case 2:
                         {
-                            nNumber = 300028;
+                            nGroupIndex = 300028;
                             break;
                         };
                 }
             }
-            return nNumber;
+            return nGroupIndex;
         }
         /// <param name="lstde">all of the DataElements</param>
         private void SaveMultipleTransferData(List<DataElement> lstde, DataOperation dop, stepDataSet.TblGroupDataRow rGroupData, stepDataSet.TblFieldDataRow rFieldData, Key kg, TransformationManager tm)
         {
             // The row count is taken from the first column element. If there are no column
             // elements it stays 0 and no rows are saved.
-            int lRowIndex = 0;
+            int nRowCount = 0;
             foreach (DataElement deTgt in lstde)
             {
                 if (deTgt.IsColumn)
                 {
-                    lRowIndex = deTgt.Count;
+                    nRowCount = deTgt.Count;
                     break;
                 }
             }
-            ConvertGridRowToGroupIndexAndSave(lRowIndex, lstde, dop, rGroupData, rFieldData, kg, tm);
+            ConvertGridRowToGroupIndexAndSave(nRowCount, lstde, dop, rGroupData, rFieldData, kg, tm);
         }
 
-        private void ConvertGridRowToGroupIndexAndSave(int number, List<DataElement> lstde, DataOperation dop, stepDataSet.TblGroupDataRow rGroupData, stepDataSet.TblFieldDataRow rFieldData, Key kg, TransformationManager tm)
+        private void ConvertGridRowToGroupIndexAndSave(int nRowCount, List<DataElement> lstde, DataOperation dop, stepDataSet.TblGroupDataRow rGroupData, stepDataSet.TblFieldDataRow rFieldData, Key kg, TransformationManager tm)
         {
             // Each grid row becomes its own group. The group row is added and reset to null at the
             // end of each iteration, so the next row starts a fresh group.
-            for (int iRow = 0; iRow < number; iRow++)
+            for (int iRow = 0; iRow < nRowCount; iRow++)
             {
                 foreach (DataElement deTgt in lstde)
                 {
@@ -805,7 +805,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
             Key kTarget = null;
             // The incoming group row is ignored, so this group always starts without a row.
             rGroupData = null;
-            int lRowIndex = 0;
+            int nRowCount = 0;
             List<DataElement> lstPureSolidGroup = new List<DataElement>();
             List<DataElement> lstoneGroup = new List<DataElement>();
             List<DataElement> lstSolidGroup = new List<DataElement>();
@@ -815,7 +815,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
             {
                 if (deTgt.IsColumn)
                 {
-                    lRowIndex = deTgt.Count;
+                    nRowCount = deTgt.Count;
                     break;
                 }
             }
@@ -842,7 +842,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
             {
                 // The whole list is passed, but only column elements are written there, one group
                 // per grid row.
-                ConvertGridRowToGroupIndexAndSave(lRowIndex, lstde, dop, rGroupData, rFieldData, kg, tm);
+                ConvertGridRowToGroupIndexAndSave(nRowCount, lstde, dop, rGroupData, rFieldData, kg, tm);
             }
 
             //update for bug:82768, give out a new group arrangement for Pure solid and Solution. 

@@ -453,7 +453,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                 Key kSourceMsgPrompt = new Key(3, dop.OperationID, 0, 200096, 100788);
                 DataElement deSourceMsgPrompt = dop.DataElements[kSourceMsgPrompt.EncodedKeySegmentType];
 
-                int nCounter = 0;
+                int nMatchedRowIndex = 0;
                 Key kConditionText = new Key(3, dop.OperationID, 0, 200155, 100937);
                 DataElement deConditionSource = dop.DataElements[kConditionText.EncodedKeySegmentType];
                 for (int i = 0; i < deSourceMsgPrompt.Count; i++)
@@ -466,11 +466,11 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                             if (deSourceMsgPrompt.IsUserValue || deSourceMsgPrompt.IsLoadedValue)
                             {
                                 // The first row whose value equals the condition text wins. Its
-                                // row index is kept in nCounter so it can be reselected below.
+                                // row index is kept in nMatchedRowIndex so it can be reselected below.
                                 if (deSourceMsgPrompt.Value == deConditionSource.Value)
                                 {
                                     strMsgPromptConditionText = deConditionSource.Value;
-                                    nCounter = i;
+                                    nMatchedRowIndex = i;
                                     break;
                                 }
                             }
@@ -491,7 +491,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                     }
                     rGroupSource.SequenceNumber = nSequence;
 
-                    deSourceMsgPrompt.RowIndex = nCounter;
+                    deSourceMsgPrompt.RowIndex = nMatchedRowIndex;
                     if (deSourceMsgPrompt.IsProcessed == false)
                     {
                         if (deSourceMsgPrompt.IsUserValue || deSourceMsgPrompt.IsLoadedValue)
@@ -800,8 +800,8 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                 }
                 else
                 {
-                    string strEncodingType = Compression.Uncompress(dr.StringValue);
-                    sUnCompressedString = General.getTextU(ref strEncodingType);
+                    string strRtf = Compression.Uncompress(dr.StringValue);
+                    sUnCompressedString = General.getTextU(ref strRtf);
                 }
 
                 deSourceComment.Value = sUnCompressedString;
