@@ -74,10 +74,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
             foreach (UInt64 ulGroup in dop.DataGroupsConciseKeysList)
             {
                 Key key = new Key(ulGroup);
-                var DataGroupTypeID = key.GroupTypeID;
-                var DataGroupIndex = key.GroupIndex;
-
-                foreach (DataElement de in dop.GetDataElementsByGroup(DataGroupTypeID, DataGroupIndex, true, true))
+                foreach (DataElement de in dop.GetDataElementsByGroup(key.GroupTypeID, key.GroupIndex, true, true))
                 {
                     // Plain single-value element: one value, no rows to walk.
                     if (!de.IsColumn && !de.IsPaged && !de.IsPageController)

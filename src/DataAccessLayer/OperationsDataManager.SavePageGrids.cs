@@ -20,13 +20,11 @@ namespace BelneLia.BatchPlus.DataAccessLayer
         {
             if (deSource.Type == TypeValues.Double)
             {
-                Double param = Convert.ToDouble(strDefaultValue);
-                deSource.SetValue(param);
+                deSource.SetValue(Convert.ToDouble(strDefaultValue));
             }
             else if (deSource.Type == TypeValues.Long)
             {
-                Int64 param = Convert.ToInt64(strDefaultValue);
-                deSource.SetValue(param);
+                deSource.SetValue(Convert.ToInt64(strDefaultValue));
             }
             else if (deSource.Type == TypeValues.String)
             {
