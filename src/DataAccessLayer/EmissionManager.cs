@@ -271,7 +271,7 @@ namespace BelneLia
                         kResidualVaporCompositionFraction.DataElementTypeID = 100344;
                         kResidualVaporCompositionFraction.Type = "double";
                         // GetStatusLists fills its disabled list from this list. A key missing
-                        // here cannot be enabled there, because IsEnabled would not find it.
+                        // here cannot be enabled there, because EnableKey would not find it.
                         EmissionKeyList.Add(kUseAspenProperties);
                         EmissionKeyList.Add(kAspenPropertiesModel);
                         EmissionKeyList.Add(kUseHenrysCoefficients);
@@ -1015,12 +1015,12 @@ namespace BelneLia
                 {
                     int tempDefaultPageIndex = 0;
                     int tempPageCount = 0;
-                    Key kEquipList = new Key(2, dop.OperationID, 0, 200026, 100107);
-                    DataElement deEquipList = dop.DataElements[kEquipList.EncodedKey];
+                    Key kModelID = new Key(2, dop.OperationID, 0, 200026, 100107);
+                    DataElement deModelID = dop.DataElements[kModelID.EncodedKey];
                     DynamicListManager dlmLocal = DynamicListManager.GetDynamicListManagerSingleton(dop.ABPDProjectNamesLocations, dop.StepID);
 
-                    tempDefaultPageIndex = deEquipList.PageManager.PageIndex;
-                    tempPageCount = deEquipList.PageManager.PageCount;
+                    tempDefaultPageIndex = deModelID.PageManager.PageIndex;
+                    tempPageCount = deModelID.PageManager.PageCount;
                     for (int i = 0; i < tempPageCount; i++)
                     {
                         // The page that was current on entry is the one FillNonIdealParameters
@@ -1028,11 +1028,11 @@ namespace BelneLia
                         // overwritten.
                         if (i != tempDefaultPageIndex)
                         {
-                            deEquipList.PageManager.PageIndex = i;
+                            deModelID.PageManager.PageIndex = i;
                             // Only pages whose model number is 29 or more receive the copied
                             // values. A page with no model also passes, because a lifted
                             // comparison with null is false and the negation makes it true.
-                            if (!(deEquipList.GetValueLong() < 29))
+                            if (!(deModelID.GetValueLong() < 29))
                             {
                                 DataElement deLocal = dop.DataElements[this.kUseAspenProperties.EncodedKey];
                                 // Empty strings mean the source page had no user or loaded value,
@@ -1089,7 +1089,7 @@ namespace BelneLia
                                     deLocal.IsLoadedValue = false;
                                     deLocal.IsDefaultValue = false;
 
-                                    deDataElement.SetValue((double)pageData.UserDefinedActivityCoefficients.ElementAt(j).Value.Value);
+                                    deDataElement.SetValue(pageData.UserDefinedActivityCoefficients.ElementAt(j).Value.Value);
                                     deDataElement.IsUserValue = true;
                                     deDataElement.IsLoadedValue = false;
                                     deDataElement.IsDefaultValue = false;
@@ -1110,7 +1110,7 @@ namespace BelneLia
                                     deLocal.IsLoadedValue = false;
                                     deLocal.IsDefaultValue = false;
 
-                                    deDataElement.SetValue((double)pageData.UserDefinedHenrysConstants[j].Value.Value);
+                                    deDataElement.SetValue(pageData.UserDefinedHenrysConstants[j].Value.Value);
                                     deUOM.Value = pageData.UserDefinedHenrysConstants[j].UOM;
                                     deDataElement.IsUserValue = true;
                                     deDataElement.IsLoadedValue = false;
@@ -1125,7 +1125,7 @@ namespace BelneLia
                     }
 
                     // The caller's page selection is restored after the loop over all pages.
-                    deEquipList.PageManager.PageIndex = tempDefaultPageIndex;
+                    deModelID.PageManager.PageIndex = tempDefaultPageIndex;
                 }
 
                 public bool CopyNonIdealParamtersInDop(DataOperation dop)
@@ -1144,7 +1144,7 @@ namespace BelneLia
                     return true;
                 }
 
-                private void IsEnabled(Key kEmissionKey, SortedDictionary<Key, DataElement> sdEnabledList, SortedDictionary<Key, DataElement> sdDisabledList)
+                private void EnableKey(Key kEmissionKey, SortedDictionary<Key, DataElement> sdEnabledList, SortedDictionary<Key, DataElement> sdDisabledList)
                 {
                     // This moves one entry from the disabled list to the enabled list. It throws
                     // if the key is missing from the disabled list or already in the enabled list.
@@ -1155,15 +1155,15 @@ namespace BelneLia
 
                 private void EnableNonIdealGroup(SortedDictionary<Key, DataElement> sdEnabledList, SortedDictionary<Key, DataElement> sdDisabledList)
                 {
-                    IsEnabled(this.kUseAspenProperties, sdEnabledList, sdDisabledList);
-                    IsEnabled(this.kAspenPropertiesModel, sdEnabledList, sdDisabledList);
-                    IsEnabled(this.kUseHenrysCoefficients, sdEnabledList, sdDisabledList);
-                    IsEnabled(this.kHenrysComponent, sdEnabledList, sdDisabledList);
-                    IsEnabled(this.kUserDefinedActivityCoefficientComponent, sdEnabledList, sdDisabledList);
-                    IsEnabled(this.kUserDefinedActivityCoefficientValue, sdEnabledList, sdDisabledList);
-                    IsEnabled(this.kUserDefinedHenrysConstantComponent, sdEnabledList, sdDisabledList);
-                    IsEnabled(this.kUserDefinedHenrysConstantValue, sdEnabledList, sdDisabledList);
-                    IsEnabled(this.kUserDefinedHenrysConstantUOM, sdEnabledList, sdDisabledList);
+                    EnableKey(this.kUseAspenProperties, sdEnabledList, sdDisabledList);
+                    EnableKey(this.kAspenPropertiesModel, sdEnabledList, sdDisabledList);
+                    EnableKey(this.kUseHenrysCoefficients, sdEnabledList, sdDisabledList);
+                    EnableKey(this.kHenrysComponent, sdEnabledList, sdDisabledList);
+                    EnableKey(this.kUserDefinedActivityCoefficientComponent, sdEnabledList, sdDisabledList);
+                    EnableKey(this.kUserDefinedActivityCoefficientValue, sdEnabledList, sdDisabledList);
+                    EnableKey(this.kUserDefinedHenrysConstantComponent, sdEnabledList, sdDisabledList);
+                    EnableKey(this.kUserDefinedHenrysConstantValue, sdEnabledList, sdDisabledList);
+                    EnableKey(this.kUserDefinedHenrysConstantUOM, sdEnabledList, sdDisabledList);
                 }
 
                 public void GetStatusLists(DataOperation dop, SortedDictionary<Key, DataElement> sdEnabledList, SortedDictionary<Key, DataElement> sdDisabledList)
@@ -1197,63 +1197,63 @@ namespace BelneLia
                     {
                         if (lGasSweepEquations.Contains(iModelIndex.Value))
                         {
-                            IsEnabled(this.kAdditionalSweep, sdEnabledList, sdDisabledList);
-                            IsEnabled(this.kAdditionalSweepUOM, sdEnabledList, sdDisabledList);
+                            EnableKey(this.kAdditionalSweep, sdEnabledList, sdDisabledList);
+                            EnableKey(this.kAdditionalSweepUOM, sdEnabledList, sdDisabledList);
                         }
 
                         if (lVesselVolumeEquations.Contains(iModelIndex.Value))
                         {
-                            IsEnabled(this.kAdditionalVolume, sdEnabledList, sdDisabledList);
-                            IsEnabled(this.kAdditionalVolumeUOM, sdEnabledList, sdDisabledList);
+                            EnableKey(this.kAdditionalVolume, sdEnabledList, sdDisabledList);
+                            EnableKey(this.kAdditionalVolumeUOM, sdEnabledList, sdDisabledList);
                         }
                         // A model can match several tests at once. For example, model 32 enables
                         // additional volume, approach temperature and emission temperature. Each
                         // test enables different keys, so no key is moved twice.
                         if (iModelIndex == 30 || iModelIndex == 32)
                         {
-                            IsEnabled(this.kApproachTemperature, sdEnabledList, sdDisabledList);
-                            IsEnabled(this.kApproachTemperatureUOM, sdEnabledList, sdDisabledList);
+                            EnableKey(this.kApproachTemperature, sdEnabledList, sdDisabledList);
+                            EnableKey(this.kApproachTemperatureUOM, sdEnabledList, sdDisabledList);
                         }
                         if (iModelIndex == 1 || iModelIndex == 8 || iModelIndex == 16)
-                            IsEnabled(this.kDisplacementBasis, sdEnabledList, sdDisabledList);
+                            EnableKey(this.kDisplacementBasis, sdEnabledList, sdDisabledList);
 
                         if (lATEquations.Contains(iModelIndex.Value))
-                            IsEnabled(this.kEmissionNonIdealityFactor, sdEnabledList, sdDisabledList);
+                            EnableKey(this.kEmissionNonIdealityFactor, sdEnabledList, sdDisabledList);
 
                         if (iModelIndex == 32)
                         {
-                            IsEnabled(this.kEmissionTemperature, sdEnabledList, sdDisabledList);
-                            IsEnabled(this.kEmissionTemperatureUOM, sdEnabledList, sdDisabledList);
+                            EnableKey(this.kEmissionTemperature, sdEnabledList, sdDisabledList);
+                            EnableKey(this.kEmissionTemperatureUOM, sdEnabledList, sdDisabledList);
                         }
                         if (iModelIndex == 2 || iModelIndex == 9 || iModelIndex == 17)
                         {
-                            IsEnabled(this.kInitialVesselPressure, sdEnabledList, sdDisabledList);
-                            IsEnabled(this.kInitialVesselPressureUOM, sdEnabledList, sdDisabledList);
-                            IsEnabled(this.kFinalVesselPressure, sdEnabledList, sdDisabledList);
-                            IsEnabled(this.kFinalVesselPressureUOM, sdEnabledList, sdDisabledList);
-                            IsEnabled(this.kResidualVaporCompositionComponent, sdEnabledList, sdDisabledList);
-                            IsEnabled(this.kResidualVaporCompositionFraction, sdEnabledList, sdDisabledList);
+                            EnableKey(this.kInitialVesselPressure, sdEnabledList, sdDisabledList);
+                            EnableKey(this.kInitialVesselPressureUOM, sdEnabledList, sdDisabledList);
+                            EnableKey(this.kFinalVesselPressure, sdEnabledList, sdDisabledList);
+                            EnableKey(this.kFinalVesselPressureUOM, sdEnabledList, sdDisabledList);
+                            EnableKey(this.kResidualVaporCompositionComponent, sdEnabledList, sdDisabledList);
+                            EnableKey(this.kResidualVaporCompositionFraction, sdEnabledList, sdDisabledList);
                         }
                         if (iModelIndex == 6 || iModelIndex == 13 || iModelIndex == 21 || iModelIndex == 38)
                         {
-                            IsEnabled(this.kLeakRate, sdEnabledList, sdDisabledList);
-                            IsEnabled(this.kLeakRateUOM, sdEnabledList, sdDisabledList);
+                            EnableKey(this.kLeakRate, sdEnabledList, sdDisabledList);
+                            EnableKey(this.kLeakRateUOM, sdEnabledList, sdDisabledList);
                         }
                         if (iModelIndex == 44)
                         {
-                            IsEnabled(this.kRefMTC, sdEnabledList, sdDisabledList);
-                            IsEnabled(this.kRefMTCUOM, sdEnabledList, sdDisabledList);
-                            IsEnabled(this.kRefMW, sdEnabledList, sdDisabledList);
+                            EnableKey(this.kRefMTC, sdEnabledList, sdDisabledList);
+                            EnableKey(this.kRefMTCUOM, sdEnabledList, sdDisabledList);
+                            EnableKey(this.kRefMW, sdEnabledList, sdDisabledList);
                         }
                         if (iModelIndex == 24)
                         {
-                            IsEnabled(this.kMassBalanceClosureAmount, sdEnabledList, sdDisabledList);
-                            IsEnabled(this.kMassBalanceClosureAmountUOM, sdEnabledList, sdDisabledList);
-                            IsEnabled(this.kMassBalanceClosureComponent, sdEnabledList, sdDisabledList);
+                            EnableKey(this.kMassBalanceClosureAmount, sdEnabledList, sdDisabledList);
+                            EnableKey(this.kMassBalanceClosureAmountUOM, sdEnabledList, sdDisabledList);
+                            EnableKey(this.kMassBalanceClosureComponent, sdEnabledList, sdDisabledList);
                         }
                         if (iModelIndex == 37)
                         {
-                            IsEnabled(this.kDepressCondCalc, sdEnabledList, sdDisabledList);
+                            EnableKey(this.kDepressCondCalc, sdEnabledList, sdDisabledList);
                         }
                         break;
 
