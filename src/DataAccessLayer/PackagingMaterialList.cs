@@ -26,11 +26,11 @@ namespace BelneLia.BatchPlus.DataAccessLayer
         /// </summary>
         public PackagingMaterialList(ABPDProjectNamesLocations abpdpnl, string FilterSource)
         {
-            OleDbConnection projectConnection = new OleDbConnection();
-            projectConnection.ConnectionString = SQLCommandAdapter.GenerateConnectionString(abpdpnl.FullPathEquipment);
-            OleDbCommand cmdSelect = new OleDbCommand("ActualPackagingMaterialCommon",projectConnection);
+            OleDbConnection conEquipmentData = new OleDbConnection();
+            conEquipmentData.ConnectionString = SQLCommandAdapter.GenerateConnectionString(abpdpnl.FullPathEquipment);
+            OleDbCommand cmdSelect = new OleDbCommand("ActualPackagingMaterialCommon",conEquipmentData);
             cmdSelect.CommandType = CommandType.TableDirect;
-            projectConnection.Open();
+            conEquipmentData.Open();
             OleDbDataReader drSelect = cmdSelect.ExecuteReader();
 
             int ActualPackagingMaterialIDPos = drSelect.GetOrdinal("ActualPackagingMaterialID");
@@ -65,7 +65,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
             // The reader and connection are only closed on success; an exception above leaves both
             // open.
             drSelect.Close();
-            projectConnection.Close();
+            conEquipmentData.Close();
         }
 
         public SortedDictionary<string, string> PackagingMaterials
@@ -88,8 +88,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
 		public StreamNamesDynamicList(ABPDProjectNamesLocations abpdpnl, long stepID)
 		{
             BelneLia.BatchPlus.ApplicationABPD.StreamManager sm = BelneLia.BatchPlus.ApplicationABPD.StreamManager.GetStreamManager(abpdpnl, stepID);
-            List<string> nameChoices = sm.StreamNames;
-            this.lstStreamNames = nameChoices; //not a copy!
+            this.lstStreamNames = sm.StreamNames; //not a copy!
 		}
 
         //**************
@@ -405,19 +404,19 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                 conMaterialData.Close();
 
                 //Remove materials which are not allocated to any cell
-                SortedDictionary<string, string> dtEmpty = new SortedDictionary<string, string>(BelneLia.BatchPlus.Utility.SortHelper.StringComparer);
+                SortedDictionary<string, string> sdRemove = new SortedDictionary<string, string>(BelneLia.BatchPlus.Utility.SortHelper.StringComparer);
 
                 // Removals are collected first because a SortedDictionary cannot be changed while
                 // it is being enumerated.
                 foreach (KeyValuePair<string, string> kvp in sdMaterials)
                 {
                     if (!sdTemp.ContainsValue(kvp.Value))
-                        dtEmpty.Add(kvp.Key, kvp.Value);
+                        sdRemove.Add(kvp.Key, kvp.Value);
                 }
                     
 
-                foreach (KeyValuePair<string, string> kvpEmpty in dtEmpty)
-                        sdMaterials.Remove(kvpEmpty.Key);
+                foreach (KeyValuePair<string, string> kvpRemove in sdRemove)
+                        sdMaterials.Remove(kvpRemove.Key);
                     
                 //map materials to the cells 
                 foreach (KeyValuePair<string, string> kvpMaterial in sdMaterials)

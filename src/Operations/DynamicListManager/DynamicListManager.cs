@@ -531,17 +531,17 @@ namespace BelneLia.BatchPlus.Operations.DynamicListManager
                 }
                 else
                 {
-                    Dictionary<string, string> dyEmpty = new Dictionary<string, string>();
+                    Dictionary<string, string> dyLookup = new Dictionary<string, string>();
                     DataTable dt = dsDynamicLists.Tables[sListName];
                     foreach (DataRow dr in dt.Rows)
                     {
-                        if (!dyEmpty.ContainsKey((string)dr["DisplayNameColumn"]))
+                        if (!dyLookup.ContainsKey((string)dr["DisplayNameColumn"]))
                         {
-                            dyEmpty.Add((string)dr["DisplayNameColumn"], (string)dr["ValueColumn"]);
+                            dyLookup.Add((string)dr["DisplayNameColumn"], (string)dr["ValueColumn"]);
                         }
                     }
-                    dyDisplayNameColumnCache.Add(sListName, dyEmpty);
-                    dyValues = dyEmpty;
+                    dyDisplayNameColumnCache.Add(sListName, dyLookup);
+                    dyValues = dyLookup;
                 }
                 if (dyValues != null)
                 {
