@@ -22,27 +22,27 @@ namespace BelneLia.BatchPlus.DataAccessLayer
 
             // Comment types are read from the project database (FullPathProject), not from the
             // material or step databases.
-            string sCnmMat = SQLCommandAdapter.GenerateConnectionString(abpdpnl.FullPathProject);
-            OleDbConnection cnStep = new OleDbConnection();
-            cnStep.ConnectionString = sCnmMat;
-            OleDbCommand cmdStep = new OleDbCommand("TblCommentLibrary", cnStep);
+            string sCnmProject = SQLCommandAdapter.GenerateConnectionString(abpdpnl.FullPathProject);
+            OleDbConnection cnProject = new OleDbConnection();
+            cnProject.ConnectionString = sCnmProject;
+            OleDbCommand cmdProject = new OleDbCommand("TblCommentLibrary", cnProject);
             // TableDirect reads every row of the named table, so no filtering or ordering happens
             // in the query.
-            cmdStep.CommandType = System.Data.CommandType.TableDirect;
-            cnStep.Open();
+            cmdProject.CommandType = System.Data.CommandType.TableDirect;
+            cnProject.Open();
 
             // Column ordinals are looked up once, before the loop, so each row is read by index
             // rather than by name.
-            OleDbDataReader readerStep = cmdStep.ExecuteReader();
-            int iordDescriptionAdpter = readerStep.GetOrdinal("Description");
-            int iordIDAdpter = readerStep.GetOrdinal("CommentTypeID");
+            OleDbDataReader readerProject = cmdProject.ExecuteReader();
+            int iordDescriptionAdpter = readerProject.GetOrdinal("Description");
+            int iordIDAdpter = readerProject.GetOrdinal("CommentTypeID");
 
-            while (readerStep.Read())
+            while (readerProject.Read())
             {
               // GetString throws on a DBNull description, so each row in this table must have a
               // non-null Description.
-              string sDescription = readerStep.GetString(iordDescriptionAdpter);
-              int iCommtID = readerStep.GetInt32(iordIDAdpter);
+              string sDescription = readerProject.GetString(iordDescriptionAdpter);
+              int iCommtID = readerProject.GetInt32(iordIDAdpter);
               string sCommtID = iCommtID.ToString();
 
               // Add throws if two rows share a description under SortHelper.StringComparer, so
@@ -52,8 +52,8 @@ namespace BelneLia.BatchPlus.DataAccessLayer
         
             // The reader is closed before its connection so the table is released before the
             // connection ends.
-            readerStep.Close();
-            cnStep.Close();
+            readerProject.Close();
+            cnProject.Close();
 
         }
 
@@ -77,24 +77,24 @@ namespace BelneLia.BatchPlus.DataAccessLayer
         public StreamCategoryDynamicList(ABPDProjectNamesLocations abpdpnl)
         {
 
-            string sCnmMat = SQLCommandAdapter.GenerateConnectionString(abpdpnl.FullPathProject);
-            OleDbConnection cnStep = new OleDbConnection();
-            cnStep.ConnectionString = sCnmMat;
-            OleDbCommand cmdStep = new OleDbCommand("StreamCategoryTable", cnStep);
-            cmdStep.CommandType = System.Data.CommandType.TableDirect;
-            cnStep.Open();
+            string sCnmProject = SQLCommandAdapter.GenerateConnectionString(abpdpnl.FullPathProject);
+            OleDbConnection cnProject = new OleDbConnection();
+            cnProject.ConnectionString = sCnmProject;
+            OleDbCommand cmdProject = new OleDbCommand("StreamCategoryTable", cnProject);
+            cmdProject.CommandType = System.Data.CommandType.TableDirect;
+            cnProject.Open();
 
-            OleDbDataReader readerStep = cmdStep.ExecuteReader();
-            int iordDescriptionAdpter = readerStep.GetOrdinal("StreamCategory");
-            int iordIDAdpter = readerStep.GetOrdinal("StreamCategoryID");
+            OleDbDataReader readerProject = cmdProject.ExecuteReader();
+            int iordDescriptionAdpter = readerProject.GetOrdinal("StreamCategory");
+            int iordIDAdpter = readerProject.GetOrdinal("StreamCategoryID");
 
 
-            while (readerStep.Read())
+            while (readerProject.Read())
             {
                 // A DBNull StreamCategory or StreamCategoryID throws here, because neither column
                 // is checked for null.
-                string sDescription = readerStep.GetString(iordDescriptionAdpter);
-                int iCatgID = readerStep.GetInt32(iordIDAdpter);
+                string sDescription = readerProject.GetString(iordDescriptionAdpter);
+                int iCatgID = readerProject.GetInt32(iordIDAdpter);
                 string sCatgID = iCatgID.ToString();
 
 
@@ -103,8 +103,8 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                 this.sdStreamCategories.Add(sDescription, sCatgID);
             }
 
-            readerStep.Close();
-            cnStep.Close();
+            readerProject.Close();
+            cnProject.Close();
 
 
         }
@@ -140,15 +140,15 @@ namespace BelneLia.BatchPlus.DataAccessLayer
 
             OleDbDataReader readerMat = cmdMat.ExecuteReader();
 
-            int iordMaterialName = readerMat.GetOrdinal("ReactionDataSetName");
-            int iordMaterialID = readerMat.GetOrdinal("ReactionDataSetID");
+            int iordRxnDataSetName = readerMat.GetOrdinal("ReactionDataSetName");
+            int iordRxnDataSetID = readerMat.GetOrdinal("ReactionDataSetID");
 
             while (readerMat.Read())
             {
                 // GetValue is used instead of the typed getters so that DBNull can be tested
                 // before any conversion.
-                object objRxnDataSetName = readerMat.GetValue(iordMaterialName);
-                object objRxnDataSetID = readerMat.GetValue(iordMaterialID);
+                object objRxnDataSetName = readerMat.GetValue(iordRxnDataSetName);
+                object objRxnDataSetID = readerMat.GetValue(iordRxnDataSetID);
                 DBNull dbNullInString = objRxnDataSetName as DBNull;
                 DBNull dbNullInInt = objRxnDataSetID as DBNull;
                 // A row is kept only when both the name and the ID are non-null. Rows missing

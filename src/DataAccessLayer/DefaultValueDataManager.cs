@@ -444,11 +444,11 @@ namespace BelneLia.BatchPlus.DataAccessLayer
             // Map defaults are stored under the double value key, so the UOM element's key is
             // converted to the key of its value before lookup.
             ulong valueKey = this.GetValueKey(UOMElement.Key);
-            DefaultValue local = manager.GetDefault(valueKey);
+            DefaultValue valueFromMap = manager.GetDefault(valueKey);
             // A UOM from the default map wins; the UOM set is used only when the map has none.
-            if (local != null && !string.IsNullOrEmpty(local.UOM))
+            if (valueFromMap != null && !string.IsNullOrEmpty(valueFromMap.UOM))
             {
-                uom = local.UOM;
+                uom = valueFromMap.UOM;
             }
             else if (!string.IsNullOrEmpty(UOMElement.AssociatedData))
             {
@@ -518,7 +518,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
         public List<int> LoadDefaultVaporEmissionModelsForEquipment(DataOperation dop, Key equipmentUIKey)
         {
             int operationTypeID = equipmentUIKey.OperationTypeID;
-            List<int> availableAnalyzers = new List<int>();
+            List<int> availableEmissionModels = new List<int>();
 
             // Falls back to the UI key when no database key maps to it.
             Key equipmentIDKey = equipmentUIKey;
@@ -544,10 +544,10 @@ namespace BelneLia.BatchPlus.DataAccessLayer
             ProjectDataSet._PREFER_VaporEmissionModelsRow[] rows = (ProjectDataSet._PREFER_VaporEmissionModelsRow[])this.dsPrj._PREFER_VaporEmissionModels.Select(strFilter);
             foreach (ProjectDataSet._PREFER_VaporEmissionModelsRow row in rows)
             {
-                availableAnalyzers.Add(row.AirEmissionModelID);
+                availableEmissionModels.Add(row.AirEmissionModelID);
             }
 
-            return availableAnalyzers;
+            return availableEmissionModels;
         }
         #endregion
        
@@ -772,7 +772,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                     }
                     else if (modelTypeElement.Value.ToString() == "14" || modelTypeElement.Value.ToString() == "84")
                     {              
-                        opDefaultID = (long)valueFromMap.DatabaseName;
+                        opDefaultID = valueFromMap.DatabaseName;
                     }
 
                     // With any other model type opDefaultID stays 0, so the lookup depends on a
@@ -816,7 +816,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                     }
                     else if (wetBasisLookUpValueElement.Value.ToLower() == "wet")
                     {
-                        opDefaultID = (long)valueFromMap.DatabaseName;
+                        opDefaultID = valueFromMap.DatabaseName;
                     }
 
                     // Any other basis text leaves opDefaultID at 0, so the row with ID 0 is used;

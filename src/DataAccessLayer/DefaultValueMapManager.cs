@@ -124,7 +124,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
         /// TableName value that marks map rows whose defaults come from the embedded
         /// internal-defaults XML.
         /// </summary>
-        private const int InternalDatabaseName = 2;
+        private const int InternalTableName = 2;
         /// <summary>
         /// TableName value that marks map rows whose defaults come from the project's
         /// PREFER-OperationDefaults table.
@@ -247,7 +247,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
 
                 // Only map rows flagged with the internal table ID take part; each row's
                 // DatabaseName is matched against the XML DefaultID.
-                List<DefaultValueMap> defaultValueMapList = GetDefalutValueMapList(InternalDatabaseName);
+                List<DefaultValueMap> defaultValueMapList = GetDefalutValueMapList(InternalTableName);
 
                 using (XmlReader reader = XmlReader.Create(s))
                 {

@@ -117,8 +117,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
         {
 
 			dataManager.SetProjectAddStepDatabase(projectDatabase, abpdnl.FullPathStepDatabase);
-			string defValue = dataManager.GetDefaultValueForUOMElement(inputUOMSetID,de,abpdnl);
-			return defValue;
+			return dataManager.GetDefaultValueForUOMElement(inputUOMSetID,de,abpdnl);
 		}
 
         /// <summary>
@@ -137,8 +136,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
         public List<int> GetDefaultEmissionModelsForEquipment(ABPDProjectNamesLocations abpdpnl, DataOperation dop, Key kEquipment)
         {
             dataManager.SetProjectDatabase(abpdpnl.FullPathProject);
-            List<int> alEmissionModel = dataManager.LoadDefaultVaporEmissionModelsForEquipment(dop, kEquipment);
-            return alEmissionModel;
+            return dataManager.LoadDefaultVaporEmissionModelsForEquipment(dop, kEquipment);
         }
 
         public int GetActivityCoefficientNumber(ABPDProjectNamesLocations abpdpnl)
