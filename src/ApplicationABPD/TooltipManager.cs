@@ -102,9 +102,7 @@ namespace BelneLia.BatchPlus.ApplicationABPD
             Key kID = tm.GetDatabaseID(kUI);
             
 
-            string labelText = dataManager.GetTooltipString(kUI, kID, divideCharacter);
-            
-              return labelText;
+            return dataManager.GetTooltipString(kUI, kID, divideCharacter);
         }
     }
 

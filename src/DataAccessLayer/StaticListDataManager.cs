@@ -185,15 +185,15 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                 {
                     //it is a "List"
 
-                    string EquipmentTypeName = "";
+                    string listName = "";
                     foreach (XmlAttribute xmla in nod.Attributes)
                     {
                         // The warning shows the name read so far, which is empty if Name comes
                         // after the unknown attribute.
                         if (xmla.Name == "Name")
-                            EquipmentTypeName = xmla.Value;
+                            listName = xmla.Value;
                         else
-                            ErrorReporter.ErrorReporter.ReportError("OperationsTypeManager", ErrorLevel.Warning, "While processing List Element [" + EquipmentTypeName + "] the attribute [" + xmla.Name + "] was not recognized.");
+                            ErrorReporter.ErrorReporter.ReportError("OperationsTypeManager", ErrorLevel.Warning, "While processing List Element [" + listName + "] the attribute [" + xmla.Name + "] was not recognized.");
                     }
 
                     Dictionary<string, string> models = new Dictionary<string, string>();
@@ -217,7 +217,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                                     nodChildValue = xmla.Value;
                                     break;
                                 default:
-                                    string msg = "While processing list entries of List [" + EquipmentTypeName + "] the attribute [" + xmla.Name + "] was not recognized.";
+                                    string msg = "While processing list entries of List [" + listName + "] the attribute [" + xmla.Name + "] was not recognized.";
                                     ErrorReporter.ErrorReporter.ReportError("OperationsTypeManager", ErrorLevel.Warning, msg);
                                     break;
                             }
@@ -228,7 +228,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                     }
                     // A duplicate List Name throws from Dictionary.Add, as does a second List with
                     // no Name (key "").
-                    operationModelListType.Add(EquipmentTypeName, models);
+                    operationModelListType.Add(listName, models);
                 }
             }
         }

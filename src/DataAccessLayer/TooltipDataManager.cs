@@ -258,14 +258,14 @@ namespace BelneLia.BatchPlus.DataAccessLayer
         /// </summary>
         private void FillGroupLabelData()
         {
-            foreach (System.Data.DataRow fieldRow in _groupTable.Rows)
+            foreach (System.Data.DataRow groupRow in _groupTable.Rows)
             {
                 // Positions follow QUERY_GROUP_RECORDS, whose order differs from the field query:
                 // operation type, group type, then index.
-                string LabelName = fieldRow[1].ToString();
-                string OperationTypeID = fieldRow[2].ToString();
-                string GroupTypeID = fieldRow[3].ToString();
-                string GroupIndex= fieldRow[4].ToString();
+                string LabelName = groupRow[1].ToString();
+                string OperationTypeID = groupRow[2].ToString();
+                string GroupTypeID = groupRow[3].ToString();
+                string GroupIndex= groupRow[4].ToString();
 
                 TooltipKey tk = new TooltipKey();
                 tk.OperationTypeID = Convert.ToInt32(OperationTypeID);

@@ -187,19 +187,19 @@ namespace BelneLia.BatchPlus.DataAccessLayer.Language
         private long CalculateCacheKey(int nOperationTypeID, int nGroupTypeID, int nGroupIndex, int nVersion)
         {
 
-            int temp1 = 0;
+            int groupIndexPart = 0;
             if (nGroupIndex > 299999)
             {
-                temp1 = nGroupIndex - 299999;
+                groupIndexPart = nGroupIndex - 299999;
             }
 
-            int temp2 = 0;
+            int groupTypePart = 0;
             if (nGroupTypeID > 199999)
             {
-                temp2 = nGroupTypeID - 199999;
+                groupTypePart = nGroupTypeID - 199999;
             }
 
-            return nVersion + 100 * temp1 + 10000 * temp2 + 10000000 * nOperationTypeID;
+            return nVersion + 100 * groupIndexPart + 10000 * groupTypePart + 10000000 * nOperationTypeID;
         }
 
         /// <summary>
