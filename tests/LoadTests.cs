@@ -16,14 +16,14 @@ namespace BackEnd.Tests
         internal class Charge
         {
             public DataOperation Dop;
-            public DataElement Temp, TempUnit, Name, Count, Grid, Amount, AmountUnit, Pages, PageAmount, PageAmountUnit, CommentGrid, Comment, CommentType,
+            public DataElement Mass, MassUnit, Name, Count, Grid, Amount, AmountUnit, Pages, PageAmount, PageAmountUnit, CommentGrid, Comment, CommentType,
                 CondGrid, Layer, Delay, DelayUnit;
 
             public Charge(TestDb db)
             {
                 Dop = new DataOperation(Op, Instance, 1, db.Paths);
-                Temp = Dop.AddDataElement(new Key("double", Op, 0, 200003, 100101));
-                TempUnit = Dop.AddUnitElement(Temp, "MassList");
+                Mass = Dop.AddDataElement(new Key("double", Op, 0, 200003, 100101));
+                MassUnit = Dop.AddUnitElement(Mass, "MassList");
                 Name = Dop.AddDataElement(new Key("string", Op, 0, 200003, 100102));
                 Count = Dop.AddDataElement(new Key("long", Op, 0, 200003, 100103));
                 // Grid: the lead column holds the grid's rows; its columns hold the values.
@@ -79,7 +79,7 @@ namespace BackEnd.Tests
 
             OperationsDataManager.GetOperationsDataManagerSingleton().LoadDataValues(op.Dop, db.Paths);
 
-            Assert.True(op.Temp.IsLoadedValue && op.TempUnit.IsLoadedValue && !op.Temp.IsDefaultValue);
+            Assert.True(op.Mass.IsLoadedValue && op.MassUnit.IsLoadedValue && !op.Mass.IsDefaultValue);
             AssertValues(op);
             op.Pages.PageManager.PageIndex = 1;
             Assert.True(op.PageAmount.IsLoadedValue);
@@ -90,8 +90,8 @@ namespace BackEnd.Tests
         /// <summary>The values the tests store for the test operation, as they come back.</summary>
         internal static void AssertValues(Charge op)
         {
-            Assert.Equal(2.5, op.Temp.GetValueDouble());
-            Assert.Equal("g", op.TempUnit.Value);
+            Assert.Equal(2.5, op.Mass.GetValueDouble());
+            Assert.Equal("g", op.MassUnit.Value);
             Assert.Equal("Water", op.Name.Value);
             Assert.Equal(42, op.Count.GetValueLong());
             Assert.Equal(3, op.Amount.Count);
@@ -111,7 +111,7 @@ namespace BackEnd.Tests
                 Assert.Equal(10.0 * (p + 1), op.PageAmount.GetValueDouble());
                 Assert.Equal("t", op.PageAmountUnit.Value);
             }
-            BPRange range = op.Temp.Ranges[5];
+            BPRange range = op.Mass.Ranges[5];
             Assert.Equal(1, range.LowValue);
             Assert.Equal(9, range.HighValue);
             Assert.Equal("g", range.HighUOM);

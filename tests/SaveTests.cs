@@ -17,9 +17,9 @@ namespace BackEnd.Tests
         private static LoadTests.Charge Entered(TestDb db)
         {
             var op = new LoadTests.Charge(db);
-            UserValue(op.Temp, "2.5");
-            UserValue(op.TempUnit, "g");
-            op.Temp.Ranges.Add(5, new BPRange(0, 0, 100101) { RangeNameID = 5, RangeFormat = 1, LowValue = 1, HighValue = 9, LowUOM = "g", HighUOM = "g" });
+            UserValue(op.Mass, "2.5");
+            UserValue(op.MassUnit, "g");
+            op.Mass.Ranges.Add(5, new BPRange(0, 0, 100101) { RangeNameID = 5, RangeFormat = 1, LowValue = 1, HighValue = 9, LowUOM = "g", HighUOM = "g" });
             UserValue(op.Name, "Water");
             UserValue(op.Count, "42");
             for (int i = 0; i < 3; i++)
@@ -250,7 +250,7 @@ namespace BackEnd.Tests
             op = new LoadTests.Charge(db);
             odm.LoadDataValues(op.Dop, db.Paths);
 
-            Assert.Equal(2.5, op.Temp.GetValueDouble());
+            Assert.Equal(2.5, op.Mass.GetValueDouble());
             Assert.Equal(3, op.Amount.Count);
             op.Amount.RowIndex = 2;
             Assert.Equal(3.5, op.Amount.GetValueDouble());

@@ -32,7 +32,7 @@ namespace BackEnd.Tests
             return file;
         }
 
-        /// <summary>Runs SQL on one of the databases, e.g. Seed(db.Paths.FullPathProject, "INSERT ...").</summary>
+        /// <summary>Runs SQL on one of the databases, e.g. Run(db.Paths.FullPathProject, "INSERT ...").</summary>
         public static void Run(string file, string sql)
         {
             using (var cn = new SqliteConnection("Data Source=" + file))
