@@ -383,7 +383,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                 // elements are positioned on the same index and assigned directly.
                 CommitCommentTypeID.Add();
                 CommitCommentTypeID.RowIndex = rowIndex;
-                CommitCommentTypeID.SetValue((long)tblCommentRow.CommentTypeID);
+                CommitCommentTypeID.SetValue(tblCommentRow.CommentTypeID);
                 CommitComment.RowIndex = rowIndex;
                 CommitComment.Value = String.Empty;
                 CommitTimeStamp.RowIndex = rowIndex;
@@ -777,7 +777,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
 
                     // With any other model type opDefaultID stays 0, so the lookup depends on a
                     // row with ID 0; a missing row throws on the next line.
-                    opDefaultRow = this.dsPrj._PREFER_OperationDefaults.FindByOPDefaultID((double)opDefaultID);
+                    opDefaultRow = this.dsPrj._PREFER_OperationDefaults.FindByOPDefaultID(opDefaultID);
                     if (!opDefaultRow.IsCurrentDefaultValueNull())
                     {
                         defalutValue = opDefaultRow.CurrentDefaultValue.ToString();
@@ -821,7 +821,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
 
                     // Any other basis text leaves opDefaultID at 0, so the row with ID 0 is used;
                     // a missing row throws on the next line.
-                    opDefaultRow = this.dsPrj._PREFER_OperationDefaults.FindByOPDefaultID((double)opDefaultID);
+                    opDefaultRow = this.dsPrj._PREFER_OperationDefaults.FindByOPDefaultID(opDefaultID);
                     if (!opDefaultRow.IsCurrentDefaultValueNull())
                     {
                         defalutValue = opDefaultRow.CurrentDefaultValue.ToString();
@@ -994,7 +994,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
             // loaded.
             if (!row.IsModelTypeIDNull())
             {                
-                modelTypeElement.SetValue((long)row.ModelTypeID);
+                modelTypeElement.SetValue(row.ModelTypeID);
                 // Marked as loaded so later default passes keep the step DB value.
                 modelTypeElement.IsLoadedValue = true;
                 modelTypeElement.IsUserValue = false;

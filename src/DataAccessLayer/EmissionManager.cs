@@ -925,7 +925,7 @@ namespace BelneLia
                         deEquipList.RowIndex = IndexExist;
                         deEquipList.SetValue(equipID);
                         deModelID.RowIndex = IndexExist;
-                        deModelID.SetValue((Int64)iter);
+                        deModelID.SetValue(iter);
                         deEquipList.IsDefaultValue = true;
                         deModelID.IsDefaultValue = true;
                         // The new page is made current before initialisation, so the managed data

@@ -131,7 +131,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                                 }
                                 else if (tfd.FieldTypeID == 100041)
                                 {
-                                    loLayer.MaterialIDs.Add((long)tfd.LongValue);
+                                    loLayer.MaterialIDs.Add(tfd.LongValue);
                                 }
                                 else if (tfd.FieldTypeID == 100235)
                                 {

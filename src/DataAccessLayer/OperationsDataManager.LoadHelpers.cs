@@ -315,15 +315,15 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                         // A null GroupIndex is stored as 0 in the range key.
                         if (dr.IsGroupIndexNull())
                         {
-                            bpRange = new BelneLia.BatchPlus.Types.BPRange((long)drRange.GroupID, 0, (long)drRange.FieldTypeID);
+                            bpRange = new BelneLia.BatchPlus.Types.BPRange(drRange.GroupID, 0, drRange.FieldTypeID);
                         }
                         else
                         {
-                            bpRange = new BelneLia.BatchPlus.Types.BPRange((long)drRange.GroupID, (long)dr.GroupIndex, (long)drRange.FieldTypeID);
+                            bpRange = new BelneLia.BatchPlus.Types.BPRange(drRange.GroupID, dr.GroupIndex, drRange.FieldTypeID);
                         }
                         bpRange.RangeNameID = drRange.RangeTypeID;
-                        bpRange.RangeFormat = (long)drRange.RangeCategory;
-                        if (!dr.IsSubGroupIndexNull()) bpRange.SubgroupIndex = (long)dr.SubGroupIndex;
+                        bpRange.RangeFormat = drRange.RangeCategory;
+                        if (!dr.IsSubGroupIndexNull()) bpRange.SubgroupIndex = dr.SubGroupIndex;
 
                         // Preference ranges keep only their identity. No bounds or UOMs are copied
                         // for them.
@@ -332,7 +332,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                             if (!drRange.IsLowNull())
                             {
                                 bpRange.LowValue = drRange.Low;
-                                bpRange.LowWidth = (int)drRange.LowWidth;
+                                bpRange.LowWidth = drRange.LowWidth;
                                 if (!drRange.IsLowUOMNull()) bpRange.LowUOM = drRange.LowUOM;
                                 // A high bound is read only when a low bound exists. A high bound
                                 // without a low bound is dropped.
@@ -340,7 +340,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
                                 {
                                     bpRange.HighValue = drRange.High;
                                     if (!drRange.IsHighUOMNull()) bpRange.HighUOM = drRange.HighUOM;
-                                    bpRange.HighWidth = (int)drRange.HighWidth;
+                                    bpRange.HighWidth = drRange.HighWidth;
                                 }
                             }
                             else

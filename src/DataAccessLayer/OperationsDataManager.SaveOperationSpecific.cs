@@ -645,7 +645,7 @@ namespace BelneLia.BatchPlus.DataAccessLayer
         private long belongToEmissionModel(stepDataSet.OperationGroupFieldDataRow dr)
         {
             // -1 means the group has no row with field type 100107 and a non-null LongValue.
-            long model = (long)-1;
+            long model = -1;
             // The filter matches by GroupID only, so rows from every group type with that ID are
             // searched.
             string strFilter = "GroupID=" + dr.GroupID;
