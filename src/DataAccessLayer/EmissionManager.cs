@@ -413,7 +413,6 @@ namespace BelneLia
                     foreach (Key kKeyIter in kLocalKeyList)
                     {
                         DataElement deIter = dop.DataElements[kKeyIter.EncodedKey];
-                        int _ = deIter.Count;
                         int _OldPageIndex = 0;
                         if (deIter.IsPaged)
                         {
@@ -491,7 +490,6 @@ namespace BelneLia
                     foreach (Key kKeyIter in kLocalKeyList)
                     {
                         DataElement deIter = DOP.DataElements[kKeyIter.EncodedKey];
-                        int _ = deIter.Count;
                         int _OldPageIndex = 0;
                         if (deIter.IsPaged)
                         {
